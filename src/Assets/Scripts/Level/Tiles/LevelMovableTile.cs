@@ -1,0 +1,69 @@
+using System.Collections;
+using UnityEngine;
+
+public class LevelMovableTile : LevelTile
+{
+    public static System.Action<LevelMovableTile> OnMovableTileStateChange;
+
+    public bool IsOut { get; private set; }
+    private Vector3 _cachedPosition;
+    [SerializeField]
+    private float _height = 0.5f;
+    [SerializeField]
+    private float _time = 0.25f;
+
+    public void MoveOut()
+    {
+        StartCoroutine(Move(transform.localPosition - new Vector3(0, _height, 0)));
+    }
+
+    public void MoveIn()
+    {
+        StartCoroutine(Move(transform.localPosition + new Vector3(0, _height, 0)));
+    }
+
+    public void SetMaterial(Material mat)
+    {
+        MeshRenderer renderer = GetMeshRenderer();
+        if (renderer != null)
+        {
+            renderer.material = mat;
+        }
+    }
+
+    private IEnumerator Move(Vector3 target)
+    {
+        Vector3 start = transform.localPosition;
+        float countedTime = 0;
+        while (countedTime < _time)
+        {
+            countedTime += Time.deltaTime;
+            float t = countedTime / _time;
+            transform.localPosition = Vector3.Lerp(start, target, t);
+            yield return null;
+        }
+    }
+
+    public void OnSwitchToggle(LevelTrigger trigger)
+    {
+        OnSwitchToggle();
+    }
+    public void OnSwitchToggle()
+    {
+        if (IsOut)
+        {
+            MoveIn();
+        }
+        else
+        {
+            MoveOut();
+        }
+
+        IsOut = !IsOut;
+
+        if (OnMovableTileStateChange != null)
+        {
+            OnMovableTileStateChange(this);
+        }
+    }
+}

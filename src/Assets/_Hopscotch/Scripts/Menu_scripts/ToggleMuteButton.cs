@@ -1,0 +1,103 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class ToggleMuteButton : MonoBehaviour {
+
+
+	public bool isMusicControl;
+	public string unMutedSprite;
+	public string mutedSprite;
+	public tk2dSprite buttonSprite;
+	public AudioSource MusicSource;
+	public MenuManager Manager;
+	public bool HideRenderers;
+	public Renderer[] Renderers = new Renderer[0];
+    public Collider[] Colliders = new Collider[0];
+
+
+    void Start()
+    {
+		UpdateMuteGraphic ();
+	}
+	void Update()
+	{
+		UpdateMuteGraphic ();
+
+        MusicSource = GameObject.Find("MusicManager").GetComponent<AudioSource>();
+        if (!UserDetails.MusicOn)
+        {
+
+            MusicSource.Pause();
+        }
+        else
+        {
+            MusicSource.UnPause();
+          
+        }
+
+        if (HideRenderers)
+        {
+
+            if (Manager.GamePaused)
+            {
+               foreach(Renderer R in Renderers)
+                {
+                    R.enabled = true;
+                }
+                foreach (Collider R in Colliders)
+                {
+                    R.enabled = true;
+                }
+            }
+            else
+            {
+                foreach (Renderer R in Renderers)
+                {
+                    R.enabled = false;
+                }
+                foreach (Collider R in Colliders)
+                {
+                    R.enabled = false;
+                }
+            }
+
+       }
+    }
+
+	
+	public void ToggleMute()
+	{
+        MusicManager.Instance.GetSFXSources();
+		if(isMusicControl){
+			UserDetails.MusicOn = !UserDetails.MusicOn;
+		}else{
+			UserDetails.AudioOn = !UserDetails.AudioOn;
+
+		}
+
+        MusicManager.Instance.UpdateAudioSettings();
+        UpdateMuteGraphic();
+	}
+
+	void UpdateMuteGraphic()
+	{
+		if (!isMusicControl) {
+			if (UserDetails.AudioOn) {
+				buttonSprite.SetSprite (unMutedSprite);
+			} else {
+				buttonSprite.SetSprite (mutedSprite);
+
+			}
+
+		} else {
+
+			if (UserDetails.MusicOn) {
+				buttonSprite.SetSprite (unMutedSprite);
+			} else {
+				buttonSprite.SetSprite (mutedSprite);
+
+			}
+
+
+		}
+	}
+}

@@ -1,0 +1,146 @@
+using UnityEngine;
+
+public class ColourCycle : MonoBehaviour {
+
+    public Color[] ColourstoCycle = new Color[6];
+
+    public tk2dTextMesh Text;
+    public tk2dSprite sprite;
+    public tk2dSlicedSprite slicedsprite;
+
+    public float TimeToChange = 1;
+    float time;
+
+    int index = 0;
+
+    public bool CycleForTime;
+    float CycleTime;
+
+    public bool GradualPulse;
+    Color targetColour;
+
+    public bool PauseEnabled = false;
+
+	// Use this for initialization
+	void Start () {
+        targetColour = ColourstoCycle[0];
+	}
+	
+	// Update is called once per frame
+	void Update () {
+
+        if (PauseEnabled)
+        {
+            time += (0.01f);
+
+            if (time > TimeToChange)
+            {
+                time = 0;
+                index++;
+
+                if (index > ColourstoCycle.Length - 1)
+                {
+                    index = 0;
+                }
+
+                if (Text != null)
+                    Text.color = ColourstoCycle[index];
+                if (sprite != null)
+                    sprite.color = ColourstoCycle[index];
+
+                if (slicedsprite != null)
+                    slicedsprite.color = ColourstoCycle[index];
+            }
+        }
+
+        if (CycleForTime)
+        {
+            CycleTime -= Time.deltaTime;
+            if (CycleTime <= 0)
+            {
+                if (Text != null)
+                    Text.color = Color.black;
+                if (sprite != null)
+                    sprite.color = Color.black;
+
+                if (slicedsprite != null)
+                    slicedsprite.color = Color.black;
+
+                return;
+            }
+        }
+
+        if (!GradualPulse)
+        {
+            time += Time.deltaTime;
+
+            if (time > TimeToChange)
+            {
+                time = 0;
+                index++;
+
+                if (index > ColourstoCycle.Length - 1)
+                {
+                    index = 0;
+                }
+
+                if (Text != null)
+                    Text.color = ColourstoCycle[index];
+                if (sprite != null)
+                    sprite.color = ColourstoCycle[index];
+
+                if (slicedsprite != null)
+                    slicedsprite.color = ColourstoCycle[index];
+            }
+        }
+        else
+        {
+            time += Time.deltaTime;
+
+            if (time > TimeToChange)
+            {
+                time = 0;
+                index++;
+
+                if (index > ColourstoCycle.Length - 1)
+                {
+                    index = 0;
+                }
+
+                targetColour = ColourstoCycle[index];
+            }
+
+            if (Text != null)
+            {
+                Color target = Color.Lerp(Text.color, targetColour, Time.deltaTime * 3.0f);
+                Text.color = target;
+            }
+            if (sprite != null)
+            {
+                Color target = Color.Lerp(sprite.color, targetColour, Time.deltaTime * 3.0f);
+                sprite.color = target;
+            }
+            if (slicedsprite != null)
+            {
+                Color target = Color.Lerp(slicedsprite.color, targetColour, Time.deltaTime * 3.0f);
+                slicedsprite.color = target;
+            }
+        }
+
+	}
+
+    public void ResetCycleForTime(float thistime)
+    {
+        CycleTime = thistime;
+    }
+
+    public void SetColourManually(Color colour)
+    {
+        if (Text != null)
+            Text.color = colour;
+        if (sprite != null)
+            sprite.color = colour;
+        if (slicedsprite != null)
+            slicedsprite.color = colour;
+    }
+}
