@@ -53,7 +53,7 @@ public class CloudSpriteController : MonoBehaviour
 		// do nothing
 	}
 
-	public void StartContinuousCycle(float speed)
+	public void StartContinuousCycle(float speed = 1.0f)
 	{
 		// do nothing
 	}

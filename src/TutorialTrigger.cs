@@ -1,4 +1,3 @@
-using Pixelplacement;
 using System.Collections;
 using UnityEngine;
 

@@ -1,19 +1,6 @@
 using System;
 using UnityEngine;
 
-//====================================================================
-/// <summary>
-/// Enum used to describe a direction
-/// </summary>
-public enum eDirection
-{
-    North,
-    East,
-    South,
-    West,
-	None
-}
-
 public static class eDirectionExtensions
 {
 	public static eDirection Reverse(this eDirection direction)

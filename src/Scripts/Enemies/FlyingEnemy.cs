@@ -32,9 +32,9 @@ public class FlyingEnemy : Enemy {
 		float absX = Mathf.Abs(delta.x);
 		float absZ = Mathf.Abs(delta.z);
 		if (absX > absZ) {
-			movingDirection = delta.x < 0f ? eDirection.Left : eDirection.Right;
+			movingDirection = delta.x < 0f ? eDirection.South : eDirection.North;
 		} else {
-			movingDirection = delta.z < 0f ? eDirection.Down : eDirection.Up;
+			movingDirection = delta.z < 0f ? eDirection.East : eDirection.West;
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Facebook.Unity;
-using SA.Common.Pattern;
 using UnityEngine;
 using UnityEngine.Analytics;
 

@@ -64,7 +64,7 @@ public class TutorialPowerups : ITutorial
             ResetTutorial();
             Go.to(character, 3f, new GoTweenConfig().localPosition(new Vector3(0f, 0f, -3f)).setEaseType(GoEaseType.QuadInOut));
             powerup.gameObject.SetActive(true);
-            Powerup.SetPowerupSprite(powerup.GetComponentInChildren<tk2dSprite>(), Powerup.ePowerupType.Destroy);
+            Powerup.SetPowerupSprite(powerup.GetComponentInChildren<tk2dSprite>(), Powerup.ePowerupType.Rage);
             enemy.gameObject.SetActive(true);
             enemy.localPosition = new Vector3(0f, 0f, -1f);
             enemyAnimator.Sprite.color = Color.white;
@@ -73,7 +73,7 @@ public class TutorialPowerups : ITutorial
             Go.to(characterAnimator.Sprite, 0.4f, new GoTweenConfig().colorProp("color", Color.red).setEaseType(GoEaseType.QuadInOut).setIterations(-1, GoLoopType.PingPong));
             characterAnimator.Play("CrazyFront");
             characterPowerup.gameObject.SetActive(true);
-            Powerup.SetPowerupSprite(characterPowerup, Powerup.ePowerupType.Destroy);
+            Powerup.SetPowerupSprite(characterPowerup, Powerup.ePowerupType.Rage);
             powerup.gameObject.SetActive(false);
             yield return new WaitForSeconds(0.5f);
             Go.to(enemy, 0.4f, new GoTweenConfig().scale(1.5f).setEaseType(GoEaseType.BackIn).onComplete(_ =>

@@ -80,7 +80,7 @@ public class LevelTimer : MonoBehaviour
 		TimerDisplayText.color = defaultTimerColor;
 	}
 	
-	public void Increase(float time)
+	public void Increase(float time = 1f)
 	{
 		GameTimer += time;
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine;
 
 public class LevelComplete : MonoBehaviour
@@ -293,7 +292,7 @@ public class LevelComplete : MonoBehaviour
         star.SetActive( objectiveCompletedThisRun );
         return objectiveCompletedThisRun;
     }
-    public void SetupLevelCompleteScreen( bool complete )
+    public void SetupLevelCompleteScreen( bool complete = true )
     {
         Complete = complete;
         AlreadyShown = true;

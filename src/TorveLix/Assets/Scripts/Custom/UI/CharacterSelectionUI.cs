@@ -1,10 +1,7 @@
 using UnityEngine;
-using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Facebook.Unity;
-using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
 
 public class CharacterSelectionUI : MonoBehaviour

@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using SA.iOS.StoreKit;
 using System.Collections;
 
 public class CoinBoost : MonoBehaviour
