@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using RentaLia.BI;
-using Servers;
 using ShortFusedHost;
 using UnityEngine;
 using Xunit;
@@ -18,14 +17,16 @@ public class MetricsTests : IDisposable
 	public void Dispose()
 	{
 		Metrics.Stop();
-		SceneBuilder.MetricsReceiver?.Stop();
+		MetricsServer.Start();
 		if (Directory.Exists(dir))
 			Directory.Delete(dir, true);
 	}
 
-	static List<JObject> Received(MetricsReceiver receiver)
+	// What the receiver took from this test's device (one receiver serves the whole process).
+	List<JObject> Received()
 	{
-		return receiver.Records.Select(JObject.Parse).ToList();
+		string device = File.ReadAllText(Path.Combine(dir, "device_id.txt"));
+		return MetricsServer.Receiver.Records.Select(JObject.Parse).Where(r => (string)r["device_id"] == device).ToList();
 	}
 
 	static List<string> Names(IEnumerable<JObject> records)
@@ -66,19 +67,25 @@ public class MetricsTests : IDisposable
 	[Fact]
 	public void EventsOfALevelReachTheReceiver()
 	{
+		// The first start shows the first-play tutorials; after them a start opens the main menu.
 		var game = new Game(dir);
 		game.Start();
 		game.Run("wait 5");
-		AnalyticsHelper.Instance.AllowTrackingConsent();
-		AnalyticsHelper.Instance.Event("Started_Level", new Dictionary<string, object> { { "Level", 1 } });
-		AnalyticsHelper.Instance.Event("Ended_Level");
+		foreach (var tutorial in TutorialController.StartingTutorials)
+			game.Run("click TutorialButton", "wait 1");
+		game.Run("quit");
 
-		var receiver = SceneBuilder.MetricsReceiver;
-		Assert.True(Eventually(() => Names(Received(receiver)).Contains("Ended_Level")), string.Join(",", Names(Received(receiver))));
-		var started = Received(receiver).First(r => (string)r["event"] == "Started_Level");
-		Assert.Equal(1, (int)started["data"]["Level"]);
-		Assert.Equal(File.ReadAllText(Path.Combine(dir, "device_id.txt")), (string)started["device_id"]);
-		Assert.Equal("com.shortfused.game", (string)started["device"]["bundle_id"]);
+		// Allow data usage in settings, play arcade level 1 (the four corner bits), level 2 starts.
+		game = new Game(dir);
+		game.Start();
+		game.Run("wait 3", "click SettingsButton", "wait 1", "click DataUsageButton", "wait 1", "click AllowTrackingButton", "wait 1",
+			"click PlayButton", "wait 5", "click StartButton", "wait 1",
+			"swipe 100 100", "wait 1", "swipe 100 -100", "wait 1", "swipe -100 -100", "wait 1", "swipe -100 100", "wait 8");
+
+		Assert.True(Eventually(() => Names(Received()).Count(n => n == "Started_Arcade_Level") == 2), string.Join(",", Names(Received())));
+		var started = Received();
+		Assert.Equal(new[] { 0, 1 }, started.Select(r => (int)r["data"]["Arcade Level"]));
+		Assert.Equal("com.shortfused.game", (string)started[0]["device"]["bundle_id"]);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
@@ -88,29 +95,28 @@ public class MetricsTests : IDisposable
 		// No consent asked yet: nothing is logged.
 		var game = new Game(dir);
 		game.Start();
-		var receiver = SceneBuilder.MetricsReceiver;
 		game.Run("wait 3");
 		AnalyticsHelper.Instance.Event("Before_Consent");
 		Assert.False(Metrics.HasUnpersistedEvents);
 
 		// Consent, the server down: the events stay on disk through quitting.
 		AnalyticsHelper.Instance.AllowTrackingConsent();
-		receiver.Stop();
+		MetricsServer.Stop();
 		AnalyticsHelper.Instance.Event("Started_Level", new Dictionary<string, object> { { "Level", 1 } });
 		AnalyticsHelper.Instance.Event("Ended_Level");
 		game.Run("wait 1", "quit");
 		Assert.False(Metrics.HasUnpersistedEvents);
-		Assert.Empty(receiver.Records);
+		Assert.Empty(Received());
 		var waiting = Queued(dir);
 		Assert.Equal(new[] { "Started_Level", "Ended_Level" }, Names(waiting));
 
 		// Next start with the server up: the saved consent comes back, each waiting event arrives once.
+		MetricsServer.Start();
 		game = new Game(dir);
 		game.Start();
-		receiver = SceneBuilder.MetricsReceiver;
 		game.Run("wait 2");
-		Assert.True(Eventually(() => receiver.Records.Count >= 2));
-		Assert.Equal(waiting.Select(r => (string)r["id"]), Received(receiver).Select(r => (string)r["id"]));
+		Assert.True(Eventually(() => Received().Count >= 2));
+		Assert.Equal(waiting.Select(r => (string)r["id"]), Received().Select(r => (string)r["id"]));
 		Assert.Empty(Queued(dir));
 
 		// Consent taken back: nothing more is logged or sent.
@@ -119,7 +125,7 @@ public class MetricsTests : IDisposable
 		Assert.False(Metrics.HasUnpersistedEvents);
 		game.Run("wait 1", "quit");
 		Assert.Empty(Queued(dir));
-		Assert.Equal(2, receiver.Records.Count);
+		Assert.Equal(2, Received().Count);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 

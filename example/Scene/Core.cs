@@ -231,23 +231,29 @@ namespace ShortFusedHost
 				if (current is UnityEngine.Object o ? o != null : current != null)
 					continue;
 				object value = null;
+				// A field named as a prefab gets a blank prefab, else a child object of the component's.
+				bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name.IndexOf("perfab", StringComparison.OrdinalIgnoreCase) >= 0;
+				Func<GameObject> blank = () => prefab ? Prefab(f.Name) : Obj(f.Name, c.transform);
 				if (type == typeof(GameObject))
-					value = Obj(f.Name, c.transform);
+					value = blank();
 				else if (type == typeof(Transform))
-					value = Obj(f.Name, c.transform).transform;
+					value = blank().transform;
 				else if (typeof(Component).IsAssignableFrom(type))
 				{
 					if (type.IsAbstract)
 						continue;
 					var own = c.GetComponent(type);
-					var existing = inPrefab ? null : SceneInstances(type);
-					if (own != null && own != c)
+					var existing = inPrefab || prefab ? null : SceneInstances(type);
+					if (own != null && own != c && !prefab)
 						value = own;
 					else if (existing != null && existing.Count == 1 && type.Assembly == GameAssembly)
 						value = existing[0];
 					else
 					{
-						var added = Obj(f.Name, c.transform).AddComponent(type);
+						var holder = blank();
+						if (type == typeof(tk2dSpriteAnimator))
+							holder.AddComponent<tk2dSprite>();  // a tk2d animator plays on a sprite
+						var added = holder.AddComponent(type);
 						value = added;
 						if (depth < 3)
 							Fill(added, depth + 1);

@@ -36,14 +36,13 @@ namespace ShortFusedHost
 			Add<RateMe>(Obj("RateMe"));
 		}
 
-		// GameManager's levels, bonusLevels and arcadeLevels: the shipped level data (src/Data, copied next to the host).
-		// Uses a static Level.LoadAll(string folder) returning Level[] when the Level area provides one;
-		// until then the arrays are empty (TODO in Scene/Level.cs).
+		// GameManager's levels, bonusLevels and arcadeLevels: the shipped level data (src/Data/Levels/quest|bonus|arcade,
+		// copied next to the host), read by Level.LoadAll when Level has it (else empty; the Level area may set them).
 		void LoadLevels(GameManager game)
 		{
-			string data = Path.Combine(AppContext.BaseDirectory, "Data");
+			string data = Path.Combine(AppContext.BaseDirectory, "Data", "Levels");
 			var loadAll = typeof(Level).GetMethod("LoadAll", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null);
-			foreach (var pair in new[] { ("levels", "Levels"), ("bonusLevels", "BonusLevels"), ("arcadeLevels", "ArcadeLevels") })
+			foreach (var pair in new[] { ("levels", "quest"), ("bonusLevels", "bonus"), ("arcadeLevels", "arcade") })
 			{
 				Level[] levels = null;
 				string folder = Path.Combine(data, pair.Item2);

@@ -40,15 +40,26 @@ namespace ShortFusedHost
 			Set(menu, "InGame", inGame);
 			var inGamePassive = Obj("InGamePassive", ui);
 			Set(menu, "InGamePassive", inGamePassive);
-			Set(menu, "InGameContinue", Add<ContinueOverlay>(Obj("ContinueOverlay", ui)));
-			Set(menu, "InGameDeath", Add<DeathOverlay>(Obj("DeathOverlay", ui)));
+			// ContinueOverlay and DeathOverlay show by being enabled: the scene holds them disabled.
+			var continueOverlay = Add<ContinueOverlay>(Obj("ContinueOverlay", inGamePassive.transform));
+			continueOverlay.enabled = false;
+			Set(continueOverlay, "CountDownDisplay", Text("CountDownDisplay", continueOverlay.transform));
+			continueOverlay.CountDownDisplay.gameObject.SetActive(false);
+			Set(continueOverlay, "gameManager", game);
+			Set(continueOverlay, "ContinueCosts", new[] { 100, 200, 400 });
+			Set(continueOverlay, "ArcadeContinueCosts", new[] { 100, 200, 400 });
+			Set(menu, "InGameContinue", continueOverlay);
+			var deathOverlay = Add<DeathOverlay>(Obj("DeathOverlay", ui));
+			deathOverlay.enabled = false;
+			Set(menu, "InGameDeath", deathOverlay);
 			Set(menu, "LevelStartPanel", Add<LevelStart>(Obj("LevelStartPanel", inGame.transform)));
 			Set(menu, "Dailyreward", Add<DailyReward>(Obj("DailyReward", mainMenu.transform)));
 			Set(menu, "Overworld", Obj("Overworld", ui));
 			var levelComplete = Add<LevelComplete>(Obj("LevelComplete", ui));
 			Set(menu, "levelComplete", levelComplete);
 			Set(game, "levelComplete", levelComplete);
-			Set(menu, "TimerTextDisplay", Obj("TimerTextDisplay", inGame.transform));
+			var timerTextDisplay = Obj("TimerTextDisplay", inGame.transform);
+			Set(menu, "TimerTextDisplay", timerTextDisplay);
 			Set(menu, "calendarReward", Add<CalendarReward>(Obj("CalendarReward", ui)));
 			Set(menu, "gatchaScreen", Obj("GatchaScreen", ui));
 			Set(menu, "ConfirmQuitPopup", Popup("ConfirmQuitPopup", ui));
@@ -60,13 +71,22 @@ namespace ShortFusedHost
 			Set(menu, "CoinMultiplier", coinMultiplier);
 			Set(menu, "StarObject", Obj("StarObject", inGame.transform));
 
-			// In game: pause, the fuse timer, texts the GameManager writes.
+			// In game: the tap that starts a round (GameManager.Begin acts in PreGame_Display only), pause,
+			// the fuse timer, texts the GameManager writes.
+			Button("StartButton", inGame.transform, () => GameManager.Instance.Begin());
 			var pauseButton = Button("PauseButton", inGame.transform, () => MenuManager.Instance.TogglePause());
 			Set(menu, "PauseButton", pauseButton.gameObject);
 			var pauseDisplay = Obj("PauseDisplay", ui);
 			Button("ResumeButton", pauseDisplay.transform, () => MenuManager.Instance.TogglePause());
 			Set(menu, "PauseDisplay", pauseDisplay);
 			var timer = Add<LevelTimer>(Obj("GameTimer", inGamePassive.transform));
+			Set(timer, "AudioSrc", Add<AudioSource>(timer.gameObject));
+			var fuse = Obj("Fuse", timer.transform).transform;
+			Set(timer, "FuseSections", Enumerable.Range(0, 48).Select(i => Sprite("FuseSection" + i, fuse, "Fuse")).ToList());
+			Set(timer, "Flame", Sprite("Flame", fuse, "Flame"));
+			var timerText = Text("TimerDisplayText", timerTextDisplay.transform);
+			Set(timer, "TimerDisplayText", timerText);
+			Set(timer, "TimerDisplayTextTransform", timerText.transform);
 			Set(menu, "GameTimer", timer);
 			Set(game, "levelTimer", timer);
 			Set(game, "getreadyText", Text("GetReadyText", inGamePassive.transform));
@@ -97,8 +117,16 @@ namespace ShortFusedHost
 
 		void BuildCameras(Transform ui)
 		{
+			// The world camera: aspect fit, isometric view, zoom for arcade and in levels.
 			var camera = Obj("MainCamera");
-			Add<Camera>(camera);
+			var view = Add<CameraView>(camera);
+			Set(view, "lookAt", Vector3.zero);
+			Set(view, "distance", 50f);
+			Set(view, "angle", new Vector3(30f, 45f, 0f));
+			Add<Camera>(camera).orthographicSize = 9.7f;
+			Add<CameraAspectScaler>(camera);
+			Set(Add<CameraArcadeScaler>(camera), "_arcadeOffset", 1.5f);
+			Set(Add<LevelCameraTransition>(camera), "_backgroundCamera", camera.GetComponent<Camera>());
 			Add<CameraScaler>(ui.gameObject);
 			Set(Get<CameraScaler>(), "min", 1f);
 			Set(Get<CameraScaler>(), "max", 0.8f);
@@ -136,6 +164,20 @@ namespace ShortFusedHost
 			hand.transform.position = new Vector3(-30f, 0f, 0f);
 			Set(menu, "LighterHand", hand.transform);
 
+			var scream = Add<ScreamAnimation>(character);
+			scream.Characters.Add(character);
+			var zObject = Prefab("Z");
+			Add<tk2dTextMesh>(zObject).text = "Z";
+			Add<ZFloating>(zObject);
+			Add<ZZZSpawner>(Obj("ZZZSpawner", character.transform)).ZObject = zObject;
+			var leaderboardsIcon = Add<SpriteForPlatform>(Sprite("LeaderboardsIcon", Find("LeaderboardsButton").transform, "Leaderboards_Generic").gameObject);
+			Set(leaderboardsIcon, "android", "Leaderboards_GooglePlay");
+			Set(leaderboardsIcon, "iOS", "Leaderboards_GameCenter");
+			Set(leaderboardsIcon, "generic", "Leaderboards_Generic");
+			var playFlash = Obj("PlayButtonFlash", play.transform);
+			Set(Add<tk2dAnimatorPlayer>(playFlash), "animator", Add<tk2dSpriteAnimator>(playFlash));
+			Add<CrossPromoListener>(Obj("CrossPromo", main));
+
 			var indicator = Add<CharacterSelectIndicator>(Obj("CharacterSelectIndicator", main));
 			Set(indicator, "SelectionIndicator", Obj("SelectionIndicator", indicator.transform));
 			Set(indicator, "StarCharacterIndicator", Obj("StarCharacterIndicator", indicator.transform));
@@ -150,6 +192,16 @@ namespace ShortFusedHost
 			Set(background, "_worldCamera", Find("MainCamera").GetComponent<Camera>());
 			Set(background, "_backgroundGradient", Add<MeshRenderer>(Obj("BackgroundGradient", world.transform)));
 			Set(background, "_spacing", new Vector3(0f, 0f, -60f));
+			// Until the Level area gives LevelController the shipped themes: one plain theme, so the backdrop runs.
+			var levelController = Get<LevelController>();
+			if (levelController.Themes == null)
+			{
+				var plain = Asset<ThemeCollection>("PlainThemes");
+				var theme = PlainTheme("Plain");
+				Set(theme, "backgroundPrefab", Prefab("PlainBackground"));
+				Set(plain, "themes", new[] { theme });
+				Set(levelController, "themes", plain);
+			}
 			var comingSoon = Asset<ThemeCollection>("ComingSoonThemes");
 			Set(comingSoon, "themes", new Theme[0]);
 			Set(background, "_comingSoonThemes", comingSoon);
@@ -184,11 +236,7 @@ namespace ShortFusedHost
 			var controller = Add<TutorialController>(display);
 			Set(controller, "TutorialPopup", popup);
 			var start = Popup("GameStartPopup", ui);
-			Button("StartButton", start.transform.GetChild(0), () =>
-			{
-				start.ClosePanelPressed();
-				GameManager.Instance.Begin();
-			});
+			Text("GameStartText", start.transform.GetChild(0), "Tap to start");
 			Set(controller, "GameStartPopUp", start);
 			Set(game, "GameStartPopUp", start);
 			Set(menu, "TutorialController", controller);
@@ -262,6 +310,17 @@ namespace ShortFusedHost
 					Set(teleporter2, "_connected", teleporter1);
 					Set(tutorial, "teleporter1", teleporter1);
 					Set(tutorial, "teleporter2", teleporter2);
+					break;
+				case TutorialPowerupTimer _:
+					var widget = Add<TutorialTimerWidget>(Obj("TimerWidget", t));
+					var element = Obj("FuseElement", widget.transform);
+					Add<tk2dSprite>(element).SetSprite("Fuse");
+					element.SetActive(false);
+					Set(widget, "fuseCount", 12);
+					Set(widget, "fuseElement", element);
+					Set(widget, "character", Obj("FuseStart", widget.transform).transform);
+					Set(widget, "fire", Sprite("Fire", widget.transform, "Flame").transform);
+					Set(tutorial, "timerWidget", widget);
 					break;
 				case TutorialCoinThief _:
 					Set(tutorial, "coins", Enumerable.Range(0, 3).Select(i => Obj("Coin" + i, t)).ToArray());

@@ -1,6 +1,7 @@
 // The host's scene: analytics and BI metrics: MetricsFlusher, the metrics receiver (stand-in collection server) on loopback and the endpoint setting pointing at it.
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using RentaLia.BI;
 using RentaLia.BI.Endpoints;
@@ -12,38 +13,104 @@ namespace ShortFusedHost
 {
 	public partial class SceneBuilder
 	{
-		// Environment setting: SHORTFUSED_METRICS_RECEIVER=off runs without the receiver (events then wait on disk).
-		public const string MetricsReceiverSetting = "SHORTFUSED_METRICS_RECEIVER";
-		// What the receiver took, one JSON record a line, in the data folder.
-		public const string ReceivedMetricsFile = "received_metrics.jsonl";
-
-		// This run's receiver, null when switched off; each Game.Start starts a new one, as a new process would.
-		public static MetricsReceiver MetricsReceiver { get; private set; }
-
 		partial void BuildMetrics()
 		{
 			if (Get<MetricsFlusher>() == null)
 				Add<MetricsFlusher>(Obj("MetricsFlusher"));
 
-			if (MetricsReceiver != null)
-				MetricsReceiver.Stop();
-			MetricsReceiver = null;
-			string folder = Application.persistentDataPath;
-			if (!string.Equals(Environment.GetEnvironmentVariable(MetricsReceiverSetting), "off", StringComparison.OrdinalIgnoreCase))
-			{
-				MetricsReceiver = new MetricsReceiver(0, Path.Combine(folder, ReceivedMetricsFile));
-				MetricsReceiver.Start();
-				File.WriteAllText(Path.Combine(folder, Metrics.ENDPOINT_SETTING_FILE), MetricsReceiver.Address + "\n");
-			}
+			MetricsServer.PointGameAtIt(Application.persistentDataPath);
 
 			// A new process runs AnalyticsHelper's static constructor on first use, in this run's data folder and
-			// with the setting above. It runs once in this process, so each start repeats its calls.
+			// with the setting above. It ran once in this process, so each start repeats its calls.
 			if (!Application.isEditor)
 			{
 				Metrics.SetDeviceInformation(Device.Platform, Device.OSVersion, Device.Model, Application.version,
 					Application.identifier, Device.Language, Device.IDs);
 				Metrics.Init(Device.ID, new HTTPMetricsEndpoint(Metrics.ArtemisEndpoint("short_fused")), new JObject());
 			}
+		}
+	}
+
+	// The metrics collection server the host runs for RentaLia.BI: one per process on 127.0.0.1, keeping its port.
+	// SHORTFUSED_METRICS=off in the environment leaves it stopped (events then wait on disk).
+	public static class MetricsServer
+	{
+		// What the receiver took, one JSON record a line, in the data folder.
+		public const string StoreFile = "received_metrics.jsonl";
+
+		static MetricsReceiver receiver;
+
+		public static MetricsReceiver Receiver
+		{
+			get
+			{
+				if (receiver == null)
+				{
+					receiver = new MetricsReceiver();
+					receiver.Start();  // takes a port
+					if (string.Equals(Environment.GetEnvironmentVariable("SHORTFUSED_METRICS"), "off", StringComparison.OrdinalIgnoreCase))
+						receiver.Stop();
+				}
+				return receiver;
+			}
+		}
+
+		public static bool Running
+		{
+			get { return Receiver.Running; }
+		}
+
+		public static void Start()
+		{
+			Receiver.Start();
+		}
+
+		public static void Stop()
+		{
+			Receiver.Stop();
+		}
+
+		// Writes the MetricsServer setting (servers.json in the data folder) with the receiver's address and keeps
+		// what arrives in that folder too. While stopped it still points there: nothing answers, as with the server down.
+		public static void PointGameAtIt(string dataDir)
+		{
+			var r = Receiver;
+			r.StorePath = Path.Combine(dataDir, StoreFile);
+			var path = Path.Combine(dataDir, Metrics.SETTINGS_FILE);
+			JObject settings = null;
+			try
+			{
+				if (File.Exists(path))
+					settings = JObject.Parse(File.ReadAllText(path));
+			}
+			catch (Exception)
+			{
+			}
+			settings = settings ?? new JObject();
+			settings[Metrics.ENDPOINT_SETTING_KEY] = r.Address;
+			File.WriteAllText(path, settings.ToString());
+		}
+
+		// "metrics" commands: metrics | metrics start | metrics stop. Shows the receiver's state and what it took.
+		public static string Command(string argument)
+		{
+			switch ((argument ?? "").Trim().ToLowerInvariant())
+			{
+				case "":
+					break;
+				case "start":
+					Start();
+					break;
+				case "stop":
+					Stop();
+					break;
+				default:
+					return "usage: metrics [start | stop]\n";
+			}
+			var records = Receiver.Records;
+			var names = records.Select(r => (string)JObject.Parse(r)["event"]);
+			return "metrics: " + (Running ? "receiving at " + Receiver.Address : "stopped") + ", " + records.Count + " received"
+				+ (records.Count > 0 ? ": " + string.Join(", ", names) : "") + "\n";
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace ShortFusedHost
 			Add<NtpAnswerWait>(Get<NTPChecker>().gameObject);
 
 			var menu = Get<MenuManager>();
-			BuildDailyRewardButton(Find("MainMenu").transform);
+			BuildDailyRewardButton(Field<GameObject>(menu, "MainMenu").transform);
 			BuildDailyReward(menu);
 			BuildCalendarReward(menu);
 			BuildAchievementPopUp(menu);
@@ -65,7 +65,7 @@ namespace ShortFusedHost
 			var reward = Get<DailyReward>();
 			if (reward == null)
 			{
-				reward = Add<DailyReward>(Obj("DailyReward", Find("MainMenu").transform));
+				reward = Add<DailyReward>(Obj("DailyReward", Field<GameObject>(menu, "MainMenu").transform));
 				Set(menu, "Dailyreward", reward);
 			}
 			var t = reward.transform;
@@ -95,13 +95,12 @@ namespace ShortFusedHost
 		// refreshes the days each time it opens), seven days, the prize shown on a claim, the claim and close buttons.
 		void BuildCalendarReward(MenuManager menu)
 		{
-			var ui = Find("UI").transform;
+			var ui = Field<GameObject>(menu, "MainMenu").transform.parent;
 			var popup = Add<DailyRewardsPopupPanel>(Obj("DailyRewardsPopup", ui));
 			var display = Obj("DailyRewardsPopupDisplay", popup.transform);
 			Set(popup, "DisplayPanel", display);
-			var shop = Find("PurchasablesPopup");
-			if (shop != null)
-				Set(popup, "_shopPopup", shop.GetComponent<PopUpPanel>());
+			var shop = Field<PopUpPanel>(menu, "PurchasablesPopup");
+			Set(popup, "_shopPopup", shop);
 
 			var calendar = Get<CalendarReward>();
 			if (calendar == null)
@@ -135,9 +134,8 @@ namespace ShortFusedHost
 			Button("CloseCalendarButton", t, calendar.Hide);
 
 			// The shop's daily-rewards button: closes the shop, opens the calendar (and the shop again on close).
-			var shopDisplay = Find("PurchasablesPopupDisplay");
-			if (shopDisplay != null)
-				Button("DailyRewardsButton", shopDisplay.transform, () => MenuManager.Instance.DailyRewardsPressed());
+			if (shop != null)
+				Button("DailyRewardsButton", Field<GameObject>(shop, "DisplayPanel").transform, () => MenuManager.Instance.DailyRewardsPressed());
 		}
 
 		// One day: a tappable tile (Background, Icon, Value, Tick; day 7 also Name and Coins for SetCharacter).
@@ -174,7 +172,7 @@ namespace ShortFusedHost
 				Set(day, "_icon", Sprite(names[(int)reward], t, names[(int)reward]).gameObject);
 				Set(day, "_value", Text("Value", t, amount + units[(int)reward]).gameObject);
 			}
-			var tick = Sprite("Tick", t, "Tick").gameObject;
+			var tick = Text("Tick", t, "CLAIMED").gameObject;
 			tick.SetActive(false);
 			Set(day, "_tick", tick);
 			return day;
@@ -186,7 +184,7 @@ namespace ShortFusedHost
 			var popUp = Get<AchievementPopUp>();
 			if (popUp == null)
 			{
-				popUp = Add<AchievementPopUp>(Obj("AchievementDisplay", Find("InGamePassive").transform));
+				popUp = Add<AchievementPopUp>(Obj("AchievementDisplay", Field<GameObject>(menu, "InGamePassive").transform));
 				Set(menu, "AchievementDisplay", popUp);
 			}
 			Set(Get<GameManager>(), "AchievementPanel", popUp);
@@ -247,6 +245,13 @@ namespace ShortFusedHost
 			reward2 = Text("AchievementRewardShadow", panel.transform);
 			Sprite("AchievementCoin", panel.transform, "Coins");
 			return panel;
+		}
+
+		// A reference the scene file holds (set by another area), or null.
+		static T Field<T>(object component, string name) where T : class
+		{
+			var value = FindField(component.GetType(), name).GetValue(component);
+			return value is UnityEngine.Object o && o == null ? null : value as T;
 		}
 
 		ParticleSystem ParticlePrefab(string name)
@@ -369,6 +374,24 @@ namespace ShortFusedHost
 			double scale = unit == 'd' ? 86400 : unit == 'h' ? 3600 : unit == 'm' ? 60 : unit == 's' ? 1 : 0;
 			var number = scale == 0 ? text : text.Substring(0, text.Length - 1);
 			return TimeSpan.FromSeconds(double.Parse(number, CultureInfo.InvariantCulture) * (scale == 0 ? 1 : scale));
+		}
+	}
+
+	// For `show`: the local notifications the game scheduled and did not cancel (UM_NotificationController stand-in).
+	public static class RewardNotifications
+	{
+		public static string Pending()
+		{
+			var text = new System.Text.StringBuilder();
+			foreach (var n in UM_NotificationController.Instance.Pending)
+			{
+				var due = n.DueUtc - DateTime.UtcNow;
+				if (due < TimeSpan.Zero)
+					due = TimeSpan.Zero;
+				text.AppendLine(string.Format(CultureInfo.InvariantCulture, "notification in {0:00}:{1:00}:{2:00}: {3}: {4}",
+					(int)due.TotalHours, due.Minutes, due.Seconds, n.Title, n.Message));
+			}
+			return text.ToString();
 		}
 	}
 

@@ -11,29 +11,34 @@ using System.Text.Json;
 namespace Servers
 {
 	// POST /<game>/events with one JSON object: 200 and kept; a body that is not a JSON object: 400;
-	// another path: 404; another method: 405. Kept records are in memory (Records) and, when a store
-	// file is given, appended to it one a line, so a later run can see what arrived.
+	// another path: 404; another method: 405. Kept records are in memory (Records) and, while StorePath
+	// is set, appended to that file one a line, so what arrived can be seen after a run.
 	public sealed class MetricsReceiver : IDisposable
 	{
 		private static readonly JsonSerializerOptions Readable = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 		private readonly object _gate = new object();
 		private readonly List<string> _records = new List<string>();
-		private readonly string _storePath;
+		private string _storePath;
 		private HttpListener _listener;
 		private System.Threading.Thread _thread;
 		private int _port;
 
 		// port 0 takes a free one; a restarted receiver keeps the port it had.
-		public MetricsReceiver(int port = 0, string storePath = null)
+		public MetricsReceiver(int port = 0)
 		{
 			_port = port;
-			_storePath = storePath;
 		}
 
 		public int Port { get { return _port; } }
 		public string Address { get { return "http://127.0.0.1:" + _port; } }
 		public bool Running { get { lock (_gate) return _listener != null; } }
+
+		public string StorePath
+		{
+			get { lock (_gate) return _storePath; }
+			set { lock (_gate) _storePath = value; }
+		}
 
 		// The records received so far (the posted JSON, compact), oldest first.
 		public List<string> Records
@@ -171,9 +176,24 @@ namespace Servers
 			{
 				_records.Add(record);
 				if (_storePath != null)
-					File.AppendAllText(_storePath, record + "\n");
+					Store(_storePath, record);
 			}
 			Reply(response, 200, "{\"accepted\":1}");
+		}
+
+		private static void Store(string path, string record)
+		{
+			try
+			{
+				File.AppendAllText(path, record + "\n");
+			}
+			catch (IOException)
+			{
+				// the store is a copy for people to read; the record is kept in memory
+			}
+			catch (UnauthorizedAccessException)
+			{
+			}
 		}
 
 		// The body as one line of JSON, or null when it is not a JSON object.

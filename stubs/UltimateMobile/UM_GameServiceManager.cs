@@ -1,4 +1,4 @@
-// Stand-in for Ultimate Mobile game services (UM_GameServiceManager, UM_ConnectionState): sign-in, scores and the leaderboard/achievement screens, recorded.
+// Stand-in for Ultimate Mobile game services (UM_GameServiceManager, UM_ConnectionState): sign-in, scores, achievements and the leaderboard/achievement screens, recorded.
 using System;
 using System.Collections.Generic;
 
@@ -42,6 +42,7 @@ public class UM_GameServiceManager
 	public readonly List<UM_SubmittedScore> SubmittedScores = new List<UM_SubmittedScore>();
 	public int LeaderboardsShown;
 	public int AchievementsShown;
+	public readonly List<string> UnlockedAchievements = new List<string>();
 
 	public UM_ConnectionState ConnectionState { get; private set; }
 
@@ -62,6 +63,12 @@ public class UM_GameServiceManager
 	public void SubmitScore(string leaderboardId, long score)
 	{
 		SubmittedScores.Add(new UM_SubmittedScore(leaderboardId, score));
+	}
+
+	public void UnlockAchievement(string id)
+	{
+		if (!UnlockedAchievements.Contains(id))
+			UnlockedAchievements.Add(id);
 	}
 
 	public void ShowAchievementsUI()

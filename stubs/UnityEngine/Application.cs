@@ -63,14 +63,10 @@ namespace UnityEngine
 		public static string version => "1.0";
 		public static string buildGUID => "5f1c0b7e2d9a4c3b8e6f0a1d2c3b4a59";
 		public static string identifier => "com.shortfused.game";
-		public static string productName => "Short Fused";
-		public static string companyName => "Selnoria";
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => false;
 		public static int targetFrameRate { get; set; } = -1;
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static string systemLanguageName => "English";
 	}
 
 	public static class Screen

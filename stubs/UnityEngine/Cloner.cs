@@ -70,7 +70,6 @@ namespace UnityEngine
 			map[src.transform] = go.transform;
 			go.m_ActiveSelf = isRoot && Engine.IsPrefab(src) ? true : src.m_ActiveSelf;
 			go.layer = src.layer;
-			go.tag = src.tag;
 			var t = go.transform;
 			t.m_LocalPosition = src.transform.m_LocalPosition;
 			t.m_LocalRotation = src.transform.m_LocalRotation;
@@ -172,6 +171,8 @@ namespace UnityEngine
 				Engine.Send(copy, "OnEnable");
 				return copy;
 			}
+			if (original is Material mat)
+				return new Material(mat) { name = mat.name + "(Clone)" };
 			var clone = original.ShallowCloneAsset();
 			clone.name = original.name + "(Clone)";
 			return clone;

@@ -69,15 +69,6 @@ namespace UnityEngine
 		public override bool keepWaiting => !m_Predicate();
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-		public override bool keepWaiting => m_Predicate();
-	}
-
 	public partial class MonoBehaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -96,11 +87,6 @@ namespace UnityEngine
 		{
 			if (routine == null) return;
 			Engine.StopCoroutine(routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Engine.StopCoroutine(this, routine);
 		}
 
 		public void StopAllCoroutines()
@@ -126,20 +112,6 @@ namespace UnityEngine
 		{
 			co.m_Done = true;
 			co.m_Stack.Clear();
-		}
-
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (var co in s_Coroutines)
-				if (co.m_Owner == owner && !co.m_Done && co.m_Stack.Count > 0 && Bottom(co) == routine)
-					StopCoroutine(co);
-		}
-
-		private static IEnumerator Bottom(Coroutine co)
-		{
-			IEnumerator last = null;
-			foreach (var e in co.m_Stack) last = e;
-			return last;
 		}
 
 		internal static void StopCoroutinesOf(MonoBehaviour owner)

@@ -30,7 +30,6 @@ namespace UnityEngine
 		public Transform transform => m_Transform;
 		public GameObject gameObject => this;
 		public int layer { get; set; }
-		public string tag { get; set; } = "Untagged";
 		public bool activeSelf => m_ActiveSelf;
 
 		public bool activeInHierarchy
@@ -154,19 +153,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (var t = m_Transform; t != null; t = t.m_Parent)
-			{
-				var go = t.m_GameObject;
-				if (!includeInactive && !go.activeInHierarchy) continue;
-				foreach (var c in go.m_Components)
-					if (!c.m_Destroyed && c is T x) list.Add(x);
-			}
-			return list.ToArray();
-		}
-
 		// ---- find ----
 		public static GameObject Find(string name)
 		{
@@ -190,7 +176,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 	}
 }

@@ -118,17 +118,14 @@ namespace UnityEngine
 		// ---- game side ----
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static bool GetKey(KeyCode key) { return s_Down.Contains(key) || (key == KeyCode.Mouse0 && s_MouseHeld); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
 		public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
 
 		public static Vector3 mousePosition => s_MousePosition;
-		public static bool anyKeyDown => s_Down.Count > 0 || s_MouseDown;
 
 		public static int touchCount => s_Touches.Length;
 		public static Touch[] touches => (Touch[])s_Touches.Clone();
-		public static Touch GetTouch(int index) { return s_Touches[index]; }
 	}
 }

@@ -377,15 +377,6 @@ namespace UnityEngine
 			if (maxExclusive <= minInclusive) return minInclusive;
 			return s_Random.Next(minInclusive, maxExclusive);
 		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double ang = s_Random.NextDouble() * Math.PI * 2, r = Math.Sqrt(s_Random.NextDouble());
-				return new Vector2((float)(Math.Cos(ang) * r), (float)(Math.Sin(ang) * r));
-			}
-		}
 	}
 
 	[Serializable]

@@ -107,13 +107,6 @@ namespace UnityEngine
 			Engine.QueueDestroy(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (ReferenceEquals(obj, null) || obj.m_Destroyed)
-				return;
-			Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			// One scene, never unloaded: nothing to do.

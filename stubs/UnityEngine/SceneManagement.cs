@@ -35,9 +35,9 @@ namespace UnityEngine.SceneManagement
 	{
 		private static readonly Scene s_Main = new Scene(0, "Main", "Assets/Scenes/Main.unity");
 
+#pragma warning disable 67 // one scene, loaded by the host before any script runs: never raised
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-#pragma warning disable 67 // never unloaded: one scene
 		public static event UnityAction<Scene> sceneUnloaded;
 #pragma warning restore 67
 
@@ -49,13 +49,6 @@ namespace UnityEngine.SceneManagement
 		{
 			if (index != 0) throw new System.ArgumentException("Invalid scene index " + index);
 			return s_Main;
-		}
-
-		// Host side: tell listeners the scene has loaded (the host builds it itself).
-		public static void HostSceneLoaded()
-		{
-			sceneLoaded?.Invoke(s_Main, LoadSceneMode.Single);
-			activeSceneChanged?.Invoke(default(Scene), s_Main);
 		}
 	}
 }

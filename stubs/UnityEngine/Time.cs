@@ -16,9 +16,7 @@ namespace UnityEngine
 		public static float time => (float)s_Time;
 		public static float unscaledTime => (float)s_Unscaled;
 		public static float realtimeSinceStartup => (float)s_Realtime;
-		public static float timeSinceLevelLoad => (float)s_Time;
 		public static int frameCount => s_FrameCount;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		public static float timeScale
 		{

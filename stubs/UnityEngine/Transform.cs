@@ -42,18 +42,6 @@ namespace UnityEngine
 			return m_Children[index];
 		}
 
-		public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0; }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_Parent == null) return;
-			m_Parent.m_Children.Remove(this);
-			m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
-		}
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
 		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -98,19 +86,6 @@ namespace UnityEngine
 		}
 
 		private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-
-		public void DetachChildren()
-		{
-			foreach (var c in m_Children.ToArray())
-				c.SetParent(null, true);
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t.m_Parent)
-				if (t == p) return true;
-			return false;
-		}
 
 		internal Transform FindDirectChild(string childName)
 		{

@@ -17,7 +17,12 @@ public class ScreenShake : MonoBehaviour
 
 	private static Camera FindCamera()
 	{
-		return FindObjectOfType<Camera>();
+		Camera camera = Camera.main;
+		if (camera == null)
+		{
+			camera = FindObjectOfType<Camera>();
+		}
+		return camera;
 	}
 
 	/// <summary>

@@ -527,7 +527,7 @@ public class MenuManager : MonoBehaviour, IBackButtonHandler
 	{
         if(playpressed)
             return;
-		CharacterSelection.GetComponentInChildren<CharacterSelectionUI> ().OpenAtSpecificCharacter (true);
+		CharacterSelection.GetComponentInChildren<CharacterSelectionUI> (true).OpenAtSpecificCharacter (true);
 		MenuState = State.Menu_CharacterSelection;
 	}
 
@@ -536,7 +536,7 @@ public class MenuManager : MonoBehaviour, IBackButtonHandler
         if(playpressed)
             return;
 
-		CharacterSelection.GetComponentInChildren<CharacterSelectionUI> ().OpenAtSpecificCharacter (false);
+		CharacterSelection.GetComponentInChildren<CharacterSelectionUI> (true).OpenAtSpecificCharacter (false);
 		MenuState = State.Menu_CharacterSelection;
 	}
 
@@ -545,7 +545,7 @@ public class MenuManager : MonoBehaviour, IBackButtonHandler
         if(playpressed)
             return;
 
-		CharacterSelection.GetComponentInChildren<CharacterSelectionUI> ().OpenAtSpecificCharacter (true, specificCharacter);
+		CharacterSelection.GetComponentInChildren<CharacterSelectionUI> (true).OpenAtSpecificCharacter (true, specificCharacter);
 		MenuState = State.Menu_CharacterSelection;
 	}
 

@@ -598,7 +598,7 @@ public class LevelComplete : MonoBehaviour
 
     public void NextButton()
     {
-        if ( GameManager.Instance.CurrentLevel < 99 )
+        if ( GameManager.Instance.CurrentLevel < GameManager.Instance.LevelCount - 1 )
         {
             int level = GameManager.Instance.CurrentLevel + 1;
             Level nextLevel = GameManager.Instance.Levels[level];

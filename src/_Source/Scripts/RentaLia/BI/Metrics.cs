@@ -16,8 +16,9 @@ namespace RentaLia.BI
 	// which each Init session starts without.
 	public static class Metrics
 	{
-		// Settings: the endpoint's base address, one line in this file in the data folder.
-		public const string ENDPOINT_SETTING_FILE = "metrics_endpoint.txt";
+		// Setting: the endpoint's base address, a "MetricsServer" string in servers.json in the data folder.
+		public const string SETTINGS_FILE = "servers.json";
+		public const string ENDPOINT_SETTING_KEY = "MetricsServer";
 		public const string DEFAULT_ENDPOINT = "http://localhost:8787";
 		public const string QUEUE_FILE = "metrics.queue";
 
@@ -65,24 +66,21 @@ namespace RentaLia.BI
 		public static string ArtemisEndpoint(string game)
 		{
 			string address = DEFAULT_ENDPOINT;
-			string folder = Application.persistentDataPath;
-			if (!string.IsNullOrEmpty(folder))
+			string settings = Path.Combine(Application.persistentDataPath, SETTINGS_FILE);
+			try
 			{
-				string setting = Path.Combine(folder, ENDPOINT_SETTING_FILE);
-				try
+				if (File.Exists(settings))
 				{
-					if (File.Exists(setting))
+					JToken saved = JObject.Parse(File.ReadAllText(settings))[ENDPOINT_SETTING_KEY];
+					if (saved != null && saved.Type == JTokenType.String && ((string)saved).Trim().Length > 0)
 					{
-						string saved = File.ReadAllText(setting).Trim();
-						if (saved.Length > 0)
-						{
-							address = saved;
-						}
+						address = ((string)saved).Trim();
 					}
 				}
-				catch (IOException)
-				{
-				}
+			}
+			catch (Exception ex) when (ex is IOException || ex is JsonException)
+			{
+				Debug.LogWarning(SETTINGS_FILE + " unreadable: " + ex.Message);
 			}
 			return address.TrimEnd('/') + "/" + Uri.EscapeDataString(game) + "/events";
 		}
@@ -284,8 +282,8 @@ namespace RentaLia.BI
 				record["event"] = name;
 				record["time"] = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
 				record["device_id"] = deviceId;
-				record["device"] = device;
-				record["properties"] = properties;
+				record["device"] = device.DeepClone();
+				record["properties"] = properties.DeepClone();
 				record["data"] = values;
 				return record.ToString(Formatting.None);
 			}

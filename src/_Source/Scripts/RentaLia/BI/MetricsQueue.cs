@@ -55,7 +55,8 @@ namespace RentaLia.BI
 				{
 					long unread = currentSize - currentOffset;
 					shrink();
-					// MetricsMemoryQueue.shrink subtracts the whole offset, header included: its records end 8 bytes further
+					// The unread records now start at BASE_EMPTY_OFFSET. MetricsMemoryQueue.shrink leaves currentSize
+					// 8 bytes short (it subtracts the whole offset, header included), so the size is set here for both.
 					currentSize = BASE_EMPTY_OFFSET + unread;
 				}
 				if (currentSize + recordSize > maxSize)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -21,18 +20,19 @@ public class AtlasAnimation : ScriptableObject
 	public string[] Frames { get { return frames; } }
 	public float FrameRate { get { return frameRate; } }
 
+	// The shipped data: { "Animations": [ { "Name": "FrontMove", "FrameRate": 8, "Frames": [ "front1", ... ] }, ... ] }
 	[Serializable]
 	private class AnimationData
 	{
-		public string Name;
-		public float FrameRate;
-		public string[] Frames;
+		public string Name = null;
+		public float FrameRate = 8f;
+		public string[] Frames = null;
 	}
 
 	[Serializable]
-	private class AnimationCollection
+	private class AnimationList
 	{
-		public AnimationData[] Animations;
+		public AnimationData[] Animations = null;
 	}
 
 	private static Dictionary<string, AtlasAnimation> _animations;
@@ -78,29 +78,29 @@ public class AtlasAnimation : ScriptableObject
 	{
 		_animations = new Dictionary<string, AtlasAnimation>();
 
-		AnimationCollection collection = null;
+		AnimationList list = null;
 		try
 		{
-			collection = JsonConvert.DeserializeObject<AnimationCollection>(File.ReadAllText(DataPath));
+			list = JsonUtility.FromJson<AnimationList>(File.ReadAllText(DataPath));
 		}
 		catch (Exception e)
 		{
 			Debug.LogError("AtlasAnimation: could not read " + DataPath + ": " + e.Message);
 		}
 
-		if (collection == null || collection.Animations == null)
+		if (list == null || list.Animations == null)
 		{
 			return;
 		}
 
-		foreach (var data in collection.Animations)
+		foreach (var data in list.Animations)
 		{
 			if (data == null || string.IsNullOrEmpty(data.Name) || data.Frames == null || data.Frames.Length == 0)
 			{
 				continue;
 			}
 
-			var animation = new AtlasAnimation();
+			var animation = CreateInstance<AtlasAnimation>();
 			animation.name = data.Name;
 			animation.frames = data.Frames;
 			animation.frameRate = data.FrameRate;
