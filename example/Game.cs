@@ -90,6 +90,9 @@ namespace ShortFusedHost
 				case "show":
 					output.Write(Show.Screen());
 					break;
+				case "ntp":
+					output.Write(TimeServer.Command(argument));
+					break;
 				case "pause":
 					Engine.SendApplicationPause(true);
 					break;
@@ -179,6 +182,9 @@ namespace ShortFusedHost
 		static List<(FieldInfo, object)> Snapshot()
 		{
 			var list = new List<(FieldInfo, object)>();
+			// Every static constructor first: one may subscribe to another type's static event (Pathfinding to LevelController's).
+			foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+				try { RuntimeHelpers.RunClassConstructor(type.TypeHandle); } catch (TypeInitializationException) { }
 			foreach (var type in typeof(GameManager).Assembly.GetTypes())
 			{
 				if (type.ContainsGenericParameters)

@@ -27,6 +27,7 @@ namespace ShortFusedHost
 			}
 			var buttons = objects.Where(go => go.GetComponent<tk2dUIItem>() is tk2dUIItem item && item.enabled).Select(go => go.name).Distinct();
 			text.AppendLine("buttons: " + string.Join(", ", buttons));
+			text.Append(RewardNotifications.Pending());
 			text.Append(Map());
 			return text.ToString();
 		}

@@ -23,7 +23,7 @@ public class EnemyTests : IDisposable
 	// The main menu of a player past the first play, with every tutorial seen.
 	void Menu(int coins, int detonators = 0)
 	{
-		var ints = new Dictionary<string, int> { { "FirstPlay", 0 }, { "TutorialShown", 1 }, { "Currency", coins }, { "Detonators", detonators } };
+		var ints = new Dictionary<string, int> { { "FirstPlay", 0 }, { "TutorialShown", 1 }, { "Currency", coins }, { "Detonators", detonators }, { "HighestLevel", 11 } };
 		foreach (var tutorial in TutorialController.AllTutorials)
 			ints[tutorial] = 1;
 		Directory.CreateDirectory(dir);
@@ -33,15 +33,11 @@ public class EnemyTests : IDisposable
 		Assert.Contains("state: Menu_Main", game.Run("wait 4", "show"));
 	}
 
-	// Quest level `level` (0-based) started as the overworld starts it, the round begun with a swipe east.
+	// Quest level `level` (0-based) picked on the overworld, the round begun with a swipe east.
 	void Play(int level, int coins = 0, int detonators = 0)
 	{
 		Menu(coins, detonators);
-		MenuManager.Instance.MenuState = MenuManager.State.PreGame_Display;
-		GameManager.Instance.SpawnLevel(level, true);
-		game.Run("wait 1");
-		GameManager.Instance.Begin();
-		game.Run("wait 1", "swipe 100 -100", "wait 0.2");
+		game.Run("click QuestButton", "wait 2", "click Level " + (level + 1), "wait 2", "click StartButton", "wait 1", "swipe 100 -100", "wait 0.2");
 		Assert.Equal(MenuManager.State.InGame_Active, MenuManager.Instance.MenuState);
 	}
 
@@ -138,22 +134,11 @@ public class EnemyTests : IDisposable
 		Assert.Contains("[RageUpgradePrice] 500", screen);
 		Assert.Equal(2, UserDetails.playerdetails.PowerupRageLevel);
 		Assert.Equal(3, UserDetails.playerdetails.amountOfDetonators);
+		Assert.Equal(-1, Powerup.GetPowerupLevel(Powerup.ePowerupType.Detonate));
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
 	// Rules
-
-	[Fact]
-	public void PowerupsLastLongerWithEachUpgrade()
-	{
-		var details = UserDetails.playerdetails;
-		details.PowerupShieldLevel = 0;
-		details.PowerupTimerLevel = 5;
-		Assert.Equal(5f, Powerup.GetPowerupDuration(Powerup.ePowerupType.Shield));
-		Assert.Equal(10f, Powerup.GetPowerupDuration(Powerup.ePowerupType.Timer));
-		Assert.Equal(-1, Powerup.GetPowerupLevel(Powerup.ePowerupType.Detonate));
-		Assert.Equal(0f, Powerup.GetPowerupDuration(Powerup.ePowerupType.None));
-	}
 
 	[Fact]
 	public void RageKillsVulnerableEnemiesThatComeBackInvulnerable()

@@ -96,7 +96,7 @@ public class LevelTests : IDisposable
 
 		// Standing still, the fuse burns down: the continue offer counts down to the game over screen.
 		game.Run("wait 32");
-		Assert.Null(Player);
+		Assert.True(Player == null);  // destroyed
 		Assert.Equal("InGame_Continue", State);
 		screen = game.Run("wait 13", "show");
 		Assert.Equal("LevelComplete", State);
@@ -117,17 +117,17 @@ public class LevelTests : IDisposable
 	public void BitsScoreByComboAndAddASecondEachAndTheTimeLeftIsABonus()
 	{
 		Arcade();
-		game.Run("swipe 100 100");
-		float before = Timer.GameTimer;
-		game.Run("wait 1");
+		game.Run("swipe 100 100", "wait 1");
 		Assert.Equal(1, Stats.bitsCollected);
 		Assert.Equal(50, Stats.score);
-		Assert.InRange(Timer.GameTimer, before - 0.02f, before + 0.02f);  // a second burnt, a second back
 
-		// The next bit within the combo time scores double.
-		game.Run("swipe 100 -100", "wait 1.5");
+		// The next bit within the combo time scores double, and gives the fuse a second back.
+		game.Run("swipe 100 -100");
+		float before = Timer.GameTimer;
+		game.Run("wait 1.5");
 		Assert.Equal(2, Stats.bitCombo);
 		Assert.Equal(50 + 100, Stats.score);
+		Assert.InRange(Timer.GameTimer, before - 1.5f + 1f - 0.02f, before - 1.5f + 1f + 0.02f);
 
 		// After a pause the combo starts again (the coin on the way scores 1).
 		game.Run("wait 3.5", "swipe -100 -100", "wait 1.5");
@@ -199,14 +199,13 @@ public class LevelTests : IDisposable
 		game.Run("swipe -100 100", "wait 1.5");
 		Assert.Equal(At(3, 4), Player.LevelPosition);
 
-		// The trigger again brings M back; it drops away while the player crosses it.
+		// The trigger again: M comes back and the player walks on west onto it; again: it drops away under the player.
 		var trigger = (LevelTrigger)controller.GetTile(At(0, 4));
 		trigger.Toggle();
-		game.Run("wait 0.5", "swipe -100 100");
 		WaitFor(At(3, 3));
 		trigger.Toggle();
 		game.Run("wait 0.1");
-		Assert.Null(Player);
+		Assert.True(Player == null);  // destroyed
 		Assert.Equal("InGame_Continue", State);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
@@ -218,7 +217,7 @@ public class LevelTests : IDisposable
 		string screen = game.Run("swipe 100 100", "wait 20", "show");
 		Assert.Contains("fuse: 2", screen);
 		game.Run("wait 22");
-		Assert.Null(Player);
+		Assert.True(Player == null);  // destroyed
 		Assert.Equal("InGame_Continue", State);
 		Assert.Contains("fuse: 0 s", game.Run("show"));
 		Assert.Equal(0, Engine.ExceptionCount);

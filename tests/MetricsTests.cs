@@ -82,7 +82,7 @@ public class MetricsTests : IDisposable
 			"click PlayButton", "wait 5", "click StartButton", "wait 1",
 			"swipe 100 100", "wait 1", "swipe 100 -100", "wait 1", "swipe -100 -100", "wait 1", "swipe -100 100", "wait 8");
 
-		Assert.True(Eventually(() => Names(Received()).Count(n => n == "Started_Arcade_Level") == 2), string.Join(",", Names(Received())));
+		Assert.True(Eventually(() => Names(Received()).Count(n => n == "Started_Arcade_Level") == 2), string.Join(",", Names(Received())) + game.Run("show"));
 		var started = Received();
 		Assert.Equal(new[] { 0, 1 }, started.Select(r => (int)r["data"]["Arcade Level"]));
 		Assert.Equal("com.shortfused.game", (string)started[0]["device"]["bundle_id"]);

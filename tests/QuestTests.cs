@@ -49,7 +49,7 @@ public class QuestTests : IDisposable
 		Assert.Contains("Level 1: current", screen);
 		Assert.Contains("Level 2: locked", screen);
 
-		screen = Play(game, "Level 1", Round); File.WriteAllText("/tmp/qdebug.txt", screen);
+		screen = Play(game, "Level 1", Round);
 		Assert.Contains("state: LevelComplete", screen);
 		Assert.Contains("[LevelCompleteResult] PASSED", screen);
 		Assert.Contains("[Objective2] Collect 3 Coins", screen);
@@ -84,7 +84,7 @@ public class QuestTests : IDisposable
 
 		string screen = game.Run("click Bonus 1", "wait 1", "show");
 		Assert.Contains("[TimerDisplayText] 15", screen);
-		screen = game.Run("click StartButton", "wait 0.5", "swipe 100 100", "wait 16", "show");
+		screen = game.Run("click StartButton", "wait 0.5", "swipe 100 -100", "wait 1", "swipe -100 -100", "wait 19", "show");
 		Assert.Contains("state: LevelComplete", screen);
 		Assert.Contains("[LevelCompleteTitle] BONUS", screen);
 		int coins = GameManager.Instance.SessionStats.coinsCollected;
@@ -209,15 +209,16 @@ public class QuestTests : IDisposable
 		game.Run("click Bonus 1", "wait 1", "click StartButton", "wait 0.5", "swipe 100 100", "wait 1");
 		var opens = UserDetails.playerdetails.bonusLevelTimes[0];
 		Assert.InRange((opens - DateTime.UtcNow).TotalHours, 23.9, 24);
-		Assert.Contains("state: Menu_Main", game.Run("wait 16", "click HomeButton", "wait 1", "show"));
+		Assert.Contains("state: Menu_Main", game.Run("wait 19", "click HomeButton", "wait 1", "show"));
 		game.Run("quit");
 
 		game = OnOverworld(Overworld.levelsPerWorld);
 		Assert.Contains("Bonus 1: played", game.Run("show"));
-		UserDetails.playerdetails.bonusLevelTimes[0] = DateTime.UtcNow.AddSeconds(1);
+		UserDetails.playerdetails.bonusLevelTimes[0] = DateTime.UtcNow.AddSeconds(0.5);  // the clock's time, not the frames'
 		GameManager.Instance.ReturnOverworld().Refresh();
 		Assert.Contains("Bonus 1: played, opens again in 00:00", game.Run("wait 0.1", "show"));
-		Assert.Contains("Bonus 1: available", game.Run("wait 1.5", "show"));
+		System.Threading.Thread.Sleep(600);
+		Assert.Contains("Bonus 1: available", game.Run("wait 0.1", "show"));
 		Assert.Contains("state: PreGame_Display", game.Run("click Bonus 1", "wait 1", "show"));
 		Assert.Equal(0, Engine.ExceptionCount);
 	}

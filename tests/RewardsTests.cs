@@ -114,8 +114,7 @@ public class RewardsTests : IDisposable
 		// Same server day: no calendar on the main menu, and the next day can't be claimed.
 		screen = Launch();
 		Assert.DoesNotContain("[CalendarTitle]", screen);
-		MenuManager.Instance.DailyRewardsOpen();
-		screen = game.Run("wait 0.5", "click Day2", "show");
+		screen = game.Run("click ShopButton", "click DailyRewardsButton", "wait 0.5", "click Day2", "show");
 		Assert.Contains("no button Day2", screen);
 		Assert.Contains("[CalendarTimerText] NEXT REWARD IN", screen);
 
@@ -133,10 +132,10 @@ public class RewardsTests : IDisposable
 		Directory.Delete(dir, true);
 		screen = Launch();
 		Assert.DoesNotContain("[CalendarTitle]", screen);
-		MenuManager.Instance.DailyRewardsOpen();
-		screen = game.Run("wait 0.5", "show");
+		screen = game.Run("click ShopButton", "click DailyRewardsButton", "wait 0.5", "show");
 		Assert.Contains("[CalendarTimerText] CANNOT REACH SERVER", screen);
 		Assert.DoesNotContain("ClaimCalendarButton", Buttons(screen));
+		Assert.Contains("CloseShopButton", Buttons(game.Run("click CloseCalendarButton", "show")));
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
@@ -215,7 +214,7 @@ public class RewardsTests : IDisposable
 		Assert.Contains("[AchievementReward] 5", screen);
 
 		// Arcade level 1: up, right along the top, down onto the coin; then the fuse runs out.
-		screen = game.Run("click StartButton", "wait 1", "show", "swipe 100 100", "wait 0.5", "show", "swipe 100 -100", "wait 1.5", "swipe -100 -100", "wait 1", "show");
+		screen = game.Run("click StartButton", "wait 1", "swipe 100 100", "wait 0.5", "swipe 100 -100", "wait 1.5", "swipe -100 -100", "wait 1", "show");
 		Assert.True(1 == AchievementsManager.AchievementsList[0].Progress, screen);
 		screen = game.Run("wait 60", "show");
 		Assert.Contains("state: LevelComplete", screen);

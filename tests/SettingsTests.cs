@@ -111,6 +111,7 @@ public class SettingsTests : IDisposable
 		game.Run("click QuitButton", "click QuitYesButton", "wait 3");
 		Assert.Equal(MenuManager.State.LevelComplete, MenuManager.Instance.MenuState);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
 	[Fact]
@@ -158,6 +159,7 @@ public class SettingsTests : IDisposable
 		Assert.Contains("OpenURL: http://www.rentalia.com/support/post-a-ticket/", game.Run("click FeedbackYesButton"));
 		Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.rentalia.shortfused", game.Run("wait 3", "click RateYesButton"));
 		Assert.DoesNotContain("[RateMePopupText]", game.Run("wait 3", "show"));
+		Assert.Equal(0, Engine.ExceptionCount);
 		game.Run("quit");
 		Restarted();
 		Assert.True(UnityEngine.Object.FindObjectOfType<RateMe>().Disabled);

@@ -35,7 +35,7 @@ namespace ShortFusedHost
 			Set(bar, "_sections", Enumerable.Range(0, 10).Select(i => Sprite("Section" + i, sections.transform, "PowerupBar")).ToArray());
 			Set(game, "powerupRunningOut", bar);
 
-			BuildContinueOverlay();
+			BuildContinueOverlay(ui);
 			Button("DetonatorButton", Find("InGame").transform, () => GameManager.Instance.ApplyDetonator());
 
 			// The powerup shop: an upgrade widget per powerup and the detonator pack, opened from the main and pause menus
@@ -79,12 +79,12 @@ namespace ShortFusedHost
 		}
 
 		// The continue offer's panels (the overlay itself, its countdown and costs are in Menus.cs): pay coins or watch an ad.
-		void BuildContinueOverlay()
+		void BuildContinueOverlay(Transform ui)
 		{
+			// On the UI root: the overlay slides its panels out when disabled only while it is active.
+			// The panels wait off screen; the overlay slides them in.
 			var overlay = Get<ContinueOverlay>();
-			if (overlay.CoinPanel != null)
-				return;
-			// The panels wait off screen; the overlay slides them in
+			overlay.transform.SetParent(ui, false);
 			overlay.ContinuePanel = Obj("ContinuePanel", overlay.transform);
 			overlay.BannerText = Text("BannerText", overlay.ContinuePanel.transform, "Continue?");
 			overlay.CountDownDisplay.transform.SetParent(overlay.ContinuePanel.transform, false);

@@ -389,8 +389,8 @@ namespace UnityEngine
 		{
 			var live = new List<Collider>();
 			foreach (var c in s_Colliders)
-				if (!c.m_Destroyed && c.enabled && c.m_GameObject != null && c.m_GameObject.activeInHierarchy)
-					live.Add(c);
+				if (!c.m_Destroyed && c.enabled && c.m_GameObject != null && c.m_GameObject.activeInHierarchy && !s_PendingDestroy.Contains(c.m_GameObject))
+					live.Add(c);  // an object being destroyed this frame is out of the next physics step
 			var pos = new Vector3[live.Count];
 			for (int i = 0; i < live.Count; i++)
 				pos[i] = live[i].transform.position;
