@@ -16,7 +16,7 @@ namespace ShortFusedHost
 			text.AppendLine("state: " + (menu != null ? menu.MenuState.ToString() : "(no MenuManager)"));
 			var details = UserDetails.playerdetails;
 			if (details != null)
-				text.AppendLine("coins: " + details.Currency + "  stars: " + details.totalStars);
+				text.AppendLine("coins: " + details.Currency + "  stars: " + details.totalStars + "  detonators: " + details.amountOfDetonators);
 
 			var objects = Engine.SceneObjects.Where(go => go != null && go.activeInHierarchy && OnScreen(go)).ToList();
 			foreach (var go in objects)
@@ -118,7 +118,7 @@ namespace ShortFusedHost
 				char mark;
 				int rank, position;
 				if (go.GetComponent<Player>() is Player player) { mark = 'P'; rank = 3; position = player.LevelPosition; }
-				else if (go.GetComponent<Enemy>() != null) { mark = 'E'; rank = 2; position = controller.GetPosition(go.transform.localPosition); }
+				else if (go.GetComponent<Enemy>() is Enemy enemy && !enemy.IsRespawning) { mark = 'E'; rank = 2; position = controller.GetPosition(go.transform.localPosition); }
 				else if (go.GetComponent<Bit>() is Bit bit) { mark = (char)('0' + (int)bit.Color); rank = 1; position = bit.LevelPosition; }
 				else if (go.GetComponent<Coin>() is Coin coin) { mark = 'c'; rank = 1; position = coin.LevelPosition; }
 				else if (go.GetComponent<Fruit>() is Fruit fruit) { mark = 'f'; rank = 1; position = fruit.LevelPosition; }

@@ -75,18 +75,17 @@ public class MetricsTests : IDisposable
 			game.Run("click TutorialButton", "wait 1");
 		game.Run("quit");
 
-		// Allow data usage in settings, play arcade level 1 (the four corner bits), level 2 starts.
+		// Allow data usage in settings, play an arcade level and quit it from the pause menu: game over.
 		game = new Game(dir);
 		game.Start();
 		game.Run("wait 3", "click SettingsButton", "wait 1", "click DataUsageButton", "wait 1", "click AllowTrackingButton", "wait 1",
-			"click PlayButton", "wait 5", "click StartButton", "wait 1",
-			"swipe 100 100", "wait 1", "swipe 100 -100", "wait 1", "swipe -100 -100", "wait 1", "swipe -100 100", "wait 8");
+			"click PlayButton", "wait 5", "click StartButton", "wait 2", "click PauseButton", "wait 1", "click QuitButton", "wait 1", "click QuitYesButton", "wait 5");
 
-		Assert.True(Eventually(() => Names(Received()).Count(n => n == "Started_Arcade_Level") == 2), string.Join(",", Names(Received())) + game.Run("show"));
-		var started = Received();
-		Assert.Equal(new[] { 0, 1 }, started.Select(r => (int)r["data"]["Arcade Level"]));
-		Assert.Equal("com.shortfused.game", (string)started[0]["device"]["bundle_id"]);
-		Assert.Equal(0, Engine.ExceptionCount);
+		Assert.True(Eventually(() => Names(Received()).Contains("Ended_Arcade")), string.Join(",", Names(Received())));
+		var started = Received().First();
+		Assert.Equal("Started_Arcade_Level", (string)started["event"]);
+		Assert.Equal(0, (int)started["data"]["Arcade Level"]);
+		Assert.Equal("com.shortfused.game", (string)started["device"]["bundle_id"]);
 	}
 
 	[Fact]

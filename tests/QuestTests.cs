@@ -67,7 +67,7 @@ public class QuestTests : IDisposable
 		Assert.Contains("[Star3]", screen);
 		Assert.Equal(3, UserDetails.playerdetails.totalStars);
 		Assert.Equal(7, UserDetails.playerdetails.levelStars[0]);
-		Assert.Contains("state: LevelComplete", game.Run(new[] { "click ReplayButton" }.Concat(RoundWithFruit).Concat(new[] { "show" }).ToArray()));
+		Assert.Contains("state: LevelComplete", game.Run(new[] { "click ReplayButton", "wait 1" }.Concat(RoundWithFruit).Concat(new[] { "show" }).ToArray()));
 		Assert.Equal(3, UserDetails.playerdetails.totalStars);
 
 		screen = game.Run("click NextButton", "wait 2", "show");

@@ -688,7 +688,8 @@ public class LevelComplete : MonoBehaviour
         }
         int coinsCollected = GameManager.Instance.SessionStats.coinsCollected;
         coinsText.text = (coinsCollected * 2).ToString();
-        UserDetails.Instance.AddCoins(coinsCollected, false);
+        if ( coinsCollected > 0 )
+            UserDetails.Instance.AddCoins(coinsCollected, false);
     }
     //END BO-499
 }
