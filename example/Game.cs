@@ -128,9 +128,9 @@ namespace ShortFusedHost
 		void Click(string name, TextWriter output)
 		{
 			var item = Engine.SceneObjects
-				.Where(go => go != null && go.name == name && go.activeInHierarchy)
+				.Where(go => go != null && go.name == name && Tappable(go))
 				.Select(go => go.GetComponent<tk2dUIItem>())
-				.LastOrDefault(i => i != null && i.enabled);
+				.LastOrDefault();
 			if (item == null)
 			{
 				output.WriteLine("no button " + name);
@@ -138,6 +138,14 @@ namespace ShortFusedHost
 			}
 			item.SimulateClick();
 			Frames(1);
+		}
+
+		// A button takes a tap while its object is active, its tk2dUIItem enabled and its collider (if any) on, as in tk2d.
+		public static bool Tappable(GameObject go)
+		{
+			var item = go.GetComponent<tk2dUIItem>();
+			var collider = go.GetComponent<Collider>();
+			return go.activeInHierarchy && item != null && item.enabled && (collider == null || collider.enabled);
 		}
 
 		// A drag from the screen centre by (dx, dy) pixels (y up, as Input.mousePosition): down, moves, release.

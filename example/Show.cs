@@ -18,6 +18,7 @@ namespace ShortFusedHost
 			if (details != null)
 				text.AppendLine("coins: " + details.Currency + "  stars: " + details.totalStars + "  detonators: " + details.amountOfDetonators);
 
+			text.AppendLine("sound: music " + (UserDetails.MusicOn ? "on" : "off") + ", effects " + (UserDetails.AudioOn ? "on" : "off"));
 			var objects = Engine.SceneObjects.Where(go => go != null && go.activeInHierarchy && OnScreen(go)).ToList();
 			foreach (var go in objects)
 			{
@@ -25,7 +26,7 @@ namespace ShortFusedHost
 				if (mesh != null && !string.IsNullOrEmpty(mesh.text))
 					text.AppendLine("[" + go.name + "] " + mesh.text.Replace("\n", " / "));
 			}
-			var buttons = objects.Where(go => go.GetComponent<tk2dUIItem>() is tk2dUIItem item && item.enabled).Select(go => go.name).Distinct();
+			var buttons = objects.Where(ShortFusedHost.Game.Tappable).Select(go => go.name).Distinct();
 			text.AppendLine("buttons: " + string.Join(", ", buttons));
 			text.Append(RewardNotifications.Pending());
 			text.Append(Map());
@@ -65,7 +66,7 @@ namespace ShortFusedHost
 				else
 					text.AppendLine(string.Format("level: {0}{1} \"{2}\"  score: {3}",
 						stats.isBonusLevel ? "bonus " : "", game.CurrentLevel + 1, level.name, stats.score));
-				text.AppendLine(string.Format("fuse: {0} s", Mathf.CeilToInt(game.levelTimer.GameTimer)));
+				text.AppendLine(string.Format("fuse: {0} s", Mathf.RoundToInt(game.levelTimer.GameTimer)));
 
 				int width = level.Width, height = level.Height, count = width * height;
 				var cells = new char[count];

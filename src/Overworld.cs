@@ -75,11 +75,11 @@ public class Overworld : MonoBehaviour
 
 	private void LevelTapped(OverworldLevel tile)
 	{
-		var character = tile.CharacterRequired;
 		if (!MenuManager.Instance.AllowInput)
 		{
 			return;
 		}
+		var character = tile.CharacterRequired;
 		if (character != null && character.CharacterID != CharacterManager.Instance.CurrentCharacter.CharacterID)
 		{
 			MenuManager.Instance.CharacterSelectButtonPressedForSpecificCharacter(character);

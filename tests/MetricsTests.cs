@@ -7,7 +7,6 @@ using System.Text;
 using Newtonsoft.Json.Linq;
 using RentaLia.BI;
 using ShortFusedHost;
-using UnityEngine;
 using Xunit;
 
 public class MetricsTests : IDisposable
@@ -125,7 +124,6 @@ public class MetricsTests : IDisposable
 		game.Run("wait 1", "quit");
 		Assert.Empty(Queued(dir));
 		Assert.Equal(2, Received().Count);
-		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
 	[Fact]

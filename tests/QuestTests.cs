@@ -100,11 +100,11 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void LevelTutorialsShowOnceAndCharacterLevelsOpenCharacterSelection()
 	{
-		// Level 12 needs a character the player has not selected: character selection opens at it.
+		// A level that needs a character the player has not selected: character selection opens at it.
 		var game = OnOverworld(10);
-		var level = GameManager.Instance.Levels[11];
-		Assert.True(level.RequiresCharacter);
-		string screen = game.Run("click Level 12", "wait 1", "show");
+		int index = Array.FindIndex(GameManager.Instance.Levels, l => l.RequiresCharacter);
+		var level = GameManager.Instance.Levels[index];
+		string screen = game.Run("click Level " + (index + 1), "wait 1", "show");
 		Assert.Contains("state: Menu_CharacterSelection", screen);
 		Assert.Contains("[CharacterName] " + CharacterManager.Instance.ReturnCharacterById(level.CharacterID).Name, screen);
 		Assert.Contains("state: Overworld", game.Run("click CharacterBackButton", "wait 1", "show"));
@@ -122,6 +122,13 @@ public class QuestTests : IDisposable
 		screen = game.Run("click Level 7", "wait 1", "click StartButton", "wait 1", "show");
 		Assert.Contains("state: InGame_Active", screen);
 		Assert.DoesNotContain("[Message]", screen);
+
+		// The settings' tutorials: every one of them, in turn.
+		MenuManager.Instance.MenuButtonPressed();
+		MenuManager.Instance.DisplayTutorial();
+		foreach (var path in TutorialController.AllTutorials)
+			Assert.Contains("[Message]", game.Run("wait 0.6", "show", "click TutorialButton"));
+		Assert.DoesNotContain("[Message]", game.Run("wait 1", "show"));
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 

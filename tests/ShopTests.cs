@@ -80,7 +80,7 @@ public class ShopTests : IDisposable
 
 	static string State { get { return MenuManager.Instance.MenuState.ToString(); } }
 	static int Coins { get { return UserDetails.playerdetails.Currency; } }
-	static string Buttons(string screen) { return screen.Split('\n').First(l => l.StartsWith("buttons:")); }
+	static string[] Buttons(string screen) { return screen.Split('\n').First(l => l.StartsWith("buttons: ")).Substring(9).Split(", "); }
 
 	// Jobs
 
@@ -164,18 +164,13 @@ public class ShopTests : IDisposable
 	}
 
 	[Fact]
-	public void ForcedVideoBeforeEverySecondResultsAndEarnCoinsByVideo()
+	public void EarnCoinsByVideoThenAForcedVideoBeforeEverySecondResults()
 	{
-		Menu(remote: new { QuestForcedAdEvery = 2, EarnCoinsAmount = 40 });
+		Menu(new { QuestForcedAdEvery = 2, EarnCoinsAmount = 40 });
 		string screen = PlayLevelOne();
 		Assert.Contains("[LevelCompleteResult] PASSED", screen);
 		Assert.Empty(IronSource.VideosShown);
 		Assert.Equal(1, UserDetails.ForcedAdQuestCount);
-
-		screen = game.Run(new[] { "click ReplayButton", "wait 1" }.Concat(Round).Concat(new[] { "show" }).ToArray());
-		Assert.Contains("[LevelCompleteResult] PASSED", screen);
-		Assert.Equal(new[] { "Game_Over" }, IronSource.VideosShown);
-		Assert.Equal(0, UserDetails.ForcedAdQuestCount);
 
 		// Earn coins: one video, then up to three more.
 		Assert.Contains("[EarnCoinsText] EARN 40", screen);
@@ -187,6 +182,12 @@ public class ShopTests : IDisposable
 			Assert.Equal(coins + 40 * i, Coins);
 		}
 		Assert.DoesNotContain("EarnCoinsButton", Buttons(game.Run("show")));
+
+		screen = game.Run(new[] { "click ReplayButton", "wait 1" }.Concat(Round).Concat(new[] { "show" }).ToArray());
+		Assert.Contains("[LevelCompleteResult] PASSED", screen);
+		Assert.Equal(5, IronSource.VideosShown.Count);
+		Assert.Equal("Game_Over", IronSource.VideosShown.Last());
+		Assert.Equal(0, UserDetails.ForcedAdQuestCount);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 

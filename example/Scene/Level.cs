@@ -27,13 +27,7 @@ namespace ShortFusedHost
 			var controller = Get<LevelController>();
 			string data = Path.Combine(AppContext.BaseDirectory, "Data");
 
-			// The shipped levels: Data/Levels/{quest,bonus,arcade}/NN.json
-			string levels = Path.Combine(data, "Levels");
-			Set(game, "levels", Level.LoadAll(Path.Combine(levels, "quest")));
-			Set(game, "bonusLevels", Level.LoadAll(Path.Combine(levels, "bonus")));
-			Set(game, "arcadeLevels", Level.LoadAll(Path.Combine(levels, "arcade")));
-			Set(game, "arcadeLevelWrap", 0);
-
+			// GameManager's levels (Data/Levels/{quest,bonus,arcade}/NN.json, Level.LoadAll) are set in Managers.cs.
 			LoadThemes(controller, Path.Combine(data, "Themes.json"));
 			var words = Asset<WordCollection>("Words");
 			JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(data, "Words.json")), words);

@@ -62,7 +62,6 @@ namespace ShortFusedHost
 			Set(menu, "TimerTextDisplay", timerTextDisplay);
 			Set(menu, "calendarReward", Add<CalendarReward>(Obj("CalendarReward", ui)));
 			Set(menu, "gatchaScreen", Obj("GatchaScreen", ui));
-			Set(menu, "ConfirmQuitPopup", Popup("ConfirmQuitPopup", ui));
 			Set(menu, "PurchasablesPopup", Popup("PurchasablesPopup", ui));
 			Set(menu, "SettingsMenu", Add<OffScreenMenu>(Obj("SettingsMenu", ui)));
 			Set(menu, "AchievementDisplay", Add<AchievementPopUp>(Obj("AchievementDisplay", inGamePassive.transform)));

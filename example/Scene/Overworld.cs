@@ -27,7 +27,7 @@ namespace ShortFusedHost
 				Set(tile, "star", Sprite("BonusStar", t, "Star_Icon").transform);
 			}));
 			Set(overworld, "gameStartPopUp", Find("GameStartPopup").GetComponent<PopUpPanel>());
-			Button("OverworldHomeButton", screen.transform, () => MenuManager.Instance.MenuButtonPressed());
+			Add<BackButtonHandler>(Button("OverworldHomeButton", screen.transform, () => MenuManager.Instance.MenuButtonPressed()).gameObject);
 			BuildLevelComplete(Get<LevelComplete>());
 		}
 
@@ -97,13 +97,18 @@ namespace ShortFusedHost
 			Button("CharacterSelectButton", arcadeButtons, () => screen.LevelCompleteCharacterSelect());
 		}
 
-		// One of the screen's button groups (hidden until LevelComplete activates it): <Name>Button calls LevelComplete.<Name>Button.
+		// One of the screen's button groups (hidden until LevelComplete activates it): <Name>Button calls LevelComplete.<Name>Button;
+		// the back button presses Back (else Home).
 		Transform Buttons(LevelComplete screen, string field, params string[] names)
 		{
 			var group = Obj(field, screen.transform);
 			group.SetActive(false);
 			foreach (var name in names)
-				Button(name + "Button", group.transform, () => typeof(LevelComplete).GetMethod(name + "Button").Invoke(screen, null));
+			{
+				var item = Button(name + "Button", group.transform, () => typeof(LevelComplete).GetMethod(name + "Button").Invoke(screen, null));
+				if (name == (names.Contains("Back") ? "Back" : "Home"))
+					Add<BackButtonHandler>(item.gameObject);
+			}
 			Set(screen, field, group);
 			return group.transform;
 		}

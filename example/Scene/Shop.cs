@@ -66,7 +66,9 @@ namespace ShortFusedHost
 			if (levelComplete != null)
 				Button("ShareButton", levelComplete.transform, () => MenuManager.Instance.SocialSharePressed());
 
-			// What the stand-ins would draw over the game: the cross promotion, an ad playing.
+			// What the stand-ins would draw over the game: the cross promotion, an ad playing. CrossPromoListener hides the
+			// promotion off the main menu, so it sits where it runs on every screen.
+			Find("CrossPromo").transform.SetParent(ui, false);
 			Live(Text("CrossPromo", ui), () => SOLVEDEX.CPConfig.Instance.IsShowing ? "More games from us!" : "");
 			Live(Text("Advert", ui), () => AdsHelper.IsAdShown ? "(an ad is playing)" : "");
 		}

@@ -80,7 +80,7 @@ public class Level : ScriptableObject
 	private int[] tiles;
 	private int startPosition;
 	private int[] bitPositions, coinPositions, fruitPositions, letterPositions, powerupSpots, enemySpots;
-	private int[] triggerPositions, movablePositions;
+	private int[] triggerPositions;
 	private Bit.eColor[] bitColours;
 	private int[] teleporterLinks;
 	private bool[] startsOut;
@@ -141,8 +141,6 @@ public class Level : ScriptableObject
 
 	#region Level building (LevelController)
 
-	public string[] Map { get { return map.Clone() as string[]; } }
-	public string[] EnemyKinds { get { return enemies.Clone() as string[]; } }
 	public int StartPosition { get { Parse(); return startPosition; } }
 	public int[] BitPositions { get { Parse(); return bitPositions; } }
 	public Bit.eColor[] BitColours { get { Parse(); return bitColours; } }
@@ -151,8 +149,6 @@ public class Level : ScriptableObject
 	public int[] LetterPositions { get { Parse(); return letterPositions; } }
 	public int[] PowerupSpots { get { Parse(); return powerupSpots; } }
 	public int[] EnemySpots { get { Parse(); return enemySpots; } }
-	public int[] TriggerPositions { get { Parse(); return triggerPositions; } }
-	public int[] MovablePositions { get { Parse(); return movablePositions; } }
 
 	public eTileType GetTileType(int position)
 	{
@@ -214,7 +210,6 @@ public class Level : ScriptableObject
 		var spots = new List<int>();
 		var enemySpotList = new List<int>();
 		var triggers = new List<int>();
-		var movables = new List<int>();
 		var teleporters = new Dictionary<char, List<int>>();
 
 		for (int y = 0; y < height; y++)
@@ -238,8 +233,8 @@ public class Level : ScriptableObject
 					case 'p': spots.Add(position); break;
 					case 'E': enemySpotList.Add(position); break;
 					case 'S': type = eTileType.Trigger; triggers.Add(position); break;
-					case 'M': type = eTileType.Movable; movables.Add(position); break;
-					case 'm': type = eTileType.Movable; movables.Add(position); startsOut[position] = true; break;
+					case 'M': type = eTileType.Movable; break;
+					case 'm': type = eTileType.Movable; startsOut[position] = true; break;
 					case 'A': case 'a': case 'B': case 'b':
 						type = eTileType.Teleporter;
 						char pair = char.ToUpperInvariant(c);
@@ -285,7 +280,6 @@ public class Level : ScriptableObject
 		powerupSpots = spots.ToArray();
 		enemySpots = enemySpotList.ToArray();
 		triggerPositions = triggers.ToArray();
-		movablePositions = movables.ToArray();
 	}
 
 	#endregion
