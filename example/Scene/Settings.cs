@@ -131,9 +131,10 @@ namespace ShortFusedHost
 			var popup = Popup<PopUpPanel>("CreditsPopup", ui, "Credits");
 			var display = popup.transform.GetChild(0);
 			var credits = Add<CreditsDisplay>(display.gameObject);
-			credits.display1 = Text("CreditsPage1", display, "Game by RentaLia / Design, code and art: the Short Fused team").gameObject;
-			credits.display2 = Text("CreditsPage2", display, "Music and sound: RentaLia audio / Thanks for playing!").gameObject;
+			credits.display1 = Text("CreditsPage1", display, "Short Fused! / Credits").gameObject;
+			credits.display2 = Text("CreditsPage2", display, "Thanks for playing!").gameObject;
 			Button("CreditsNextButton", display, () => credits.ToggleDisplay());
+			Button("TutorialsButton", display, () => { popup.ClosePanelPressed(); MenuManager.Instance.DisplayTutorial(); });
 			CloseButton("CreditsCloseButton", display, () => popup.ClosePanelPressed());
 			return popup;
 		}
