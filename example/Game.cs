@@ -140,12 +140,12 @@ namespace ShortFusedHost
 			Frames(1);
 		}
 
-		// A button takes a tap while its object is active, its tk2dUIItem enabled and its collider (if any) on, as in tk2d.
+		// A button takes a tap while its object is active and on screen, its tk2dUIItem enabled and its collider (if any) on, as in tk2d.
 		public static bool Tappable(GameObject go)
 		{
 			var item = go.GetComponent<tk2dUIItem>();
 			var collider = go.GetComponent<Collider>();
-			return go.activeInHierarchy && item != null && item.enabled && (collider == null || collider.enabled);
+			return go.activeInHierarchy && item != null && item.enabled && (collider == null || collider.enabled) && Show.OnScreen(go);
 		}
 
 		// A drag from the screen centre by (dx, dy) pixels (y up, as Input.mousePosition): down, moves, release.

@@ -36,7 +36,7 @@ namespace ShortFusedHost
 		// The game slides panels in and out sideways and parks them at |x| 28..55 (world units): those are off screen.
 		public const float OffScreenX = 25f;
 
-		static bool OnScreen(GameObject go)
+		public static bool OnScreen(GameObject go)
 		{
 			return Mathf.Abs(go.transform.position.x) < OffScreenX;
 		}

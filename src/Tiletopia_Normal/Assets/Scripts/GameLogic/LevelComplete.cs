@@ -688,8 +688,7 @@ public class LevelComplete : MonoBehaviour
         }
         int coinsCollected = GameManager.Instance.SessionStats.coinsCollected;
         coinsText.text = (coinsCollected * 2).ToString();
-        if ( coinsCollected > 0 )
-            UserDetails.Instance.AddCoins(coinsCollected, false);
+        UserDetails.Instance.AddCoins(coinsCollected, false);
     }
     //END BO-499
 }
