@@ -115,7 +115,7 @@ public class MetricsTests : IDisposable
 		game.Run("wait 2");
 		Assert.True(Eventually(() => Received().Count >= 2));
 		Assert.Equal(waiting.Select(r => (string)r["id"]), Received().Select(r => (string)r["id"]));
-		Assert.Empty(Queued(dir));
+		Assert.True(Eventually(() => Queued(dir).Count == 0));  // each leaves the file once the server answered
 
 		// Consent taken back: nothing more is logged or sent.
 		AnalyticsHelper.Instance.DisallowTrackingConsent();

@@ -217,7 +217,9 @@ namespace ShortFusedHost
 		{
 			Set(game, "scoreTextPrefab", PopUpTextPrefab("ScoreText"));
 			Set(game, "bonusTimePrefab", PopUpTextPrefab("BonusTimeText"));
-			Set(game, "detonateParticles", Particles("DetonateParticles"));
+			var detonate = Particles("DetonateParticles");
+			Set(Add<ExplosionColours>(detonate.gameObject), "particles", detonate);
+			Set(game, "detonateParticles", detonate);
 			foreach (var clip in new[] { "audioBitCombo", "audioBitComboMax", "audioTimeBonus", "audioLevelTransition", "audioError", "ShieldPowerUpClip" })
 				Set(game, clip, new AudioClip { name = clip });
 		}

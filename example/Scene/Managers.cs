@@ -21,6 +21,7 @@ namespace ShortFusedHost
 			// GameManager requires LevelController (RequireComponent adds it).
 			var gameObject = Obj("GameManager");
 			var game = Add<GameManager>(gameObject);
+			Add<DebugEvents>(gameObject);
 			var levelController = gameObject.GetComponent<LevelController>() ?? Add<LevelController>(gameObject);
 			shared[typeof(LevelController)] = levelController;
 			Set(game, "levelController", levelController);

@@ -236,6 +236,10 @@ namespace ShortFusedHost
 			Set(controller, "TutorialPopup", popup);
 			var start = Popup("GameStartPopup", ui);
 			Text("GameStartText", start.transform.GetChild(0), "Tap to start");
+			var tapHint = Add<FadePulse>(Sprite("TapHint", start.transform.GetChild(0), "Tap_Icon").gameObject);
+			Set(tapHint, "_pulseTime", 0.75f);
+			Set(tapHint, "_minAlpha", 0.3f);
+			Set(tapHint, "_maxAlpha", 1f);
 			Set(controller, "GameStartPopUp", start);
 			Set(game, "GameStartPopUp", start);
 			Set(menu, "TutorialController", controller);

@@ -27,7 +27,14 @@ namespace ShortFusedHost
 				Set(tile, "star", Sprite("BonusStar", t, "Star_Icon").transform);
 			}));
 			Set(overworld, "gameStartPopUp", Find("GameStartPopup").GetComponent<PopUpPanel>());
-			Add<BackButtonHandler>(Button("OverworldHomeButton", screen.transform, () => MenuManager.Instance.MenuButtonPressed()).gameObject);
+			var home = Button("OverworldHomeButton", screen.transform, () => MenuManager.Instance.MenuButtonPressed());
+			Add<BackButtonHandler>(home.gameObject);
+			// The home button is locked for a moment after the overworld opens (LockBackButton).
+			var homeLock = Add<LockBackButton>(home.gameObject);
+			Set(homeLock, "_time", 0.5f);
+			Set(homeLock, "_uiItem", home);
+			Set(homeLock, "_baseSprite", Add<tk2dSprite>(home.gameObject));
+			Set(homeLock, "_iconSprite", Sprite("HomeIcon", home.transform, "Home_Icon"));
 			BuildLevelComplete(Get<LevelComplete>());
 		}
 
