@@ -26,8 +26,8 @@ namespace ShortFusedHost
 		public void Start()
 		{
 			Directory.CreateDirectory(DataDir);
-			GameStatics.Restore();
 			Application.persistentDataPath = DataDir;
+			GameStatics.Restore();
 			Engine.Reset();
 			Application.persistentDataPath = DataDir;
 			Engine.BeginLoad();
@@ -89,6 +89,9 @@ namespace ShortFusedHost
 					break;
 				case "show":
 					output.Write(Show.Screen());
+					break;
+				case "metrics":
+					output.Write(MetricsServer.Command(argument));
 					break;
 				case "ntp":
 					output.Write(TimeServer.Command(argument));

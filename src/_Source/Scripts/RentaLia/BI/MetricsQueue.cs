@@ -53,11 +53,7 @@ namespace RentaLia.BI
 			{
 				if (currentSize + recordSize > maxSize && currentOffset > BASE_EMPTY_OFFSET)
 				{
-					long unread = currentSize - currentOffset;
 					shrink();
-					// The unread records now start at BASE_EMPTY_OFFSET. MetricsMemoryQueue.shrink leaves currentSize
-					// 8 bytes short (it subtracts the whole offset, header included), so the size is set here for both.
-					currentSize = BASE_EMPTY_OFFSET + unread;
 				}
 				if (currentSize + recordSize > maxSize)
 				{
