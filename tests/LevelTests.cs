@@ -181,28 +181,28 @@ public class LevelTests : IDisposable
 	[Fact]
 	public void TriggersToggleMovableTilesAndOneMovingOutUnderThePlayerKillsIt()
 	{
-		Play(3);  // "Flip The Switch": trigger at (0, 4), M at (3, 3) starts in, m at (1, 6) drops after the spawn
+		Play(3);  // "Flip The Switch": trigger at (1, 5), M at (4, 4) starts in, m at (2, 7) drops after the spawn
 		var controller = LevelController.Instance;
-		var m = (LevelMovableTile)controller.GetTile(At(1, 6));
-		var M = (LevelMovableTile)controller.GetTile(At(3, 3));
+		var m = (LevelMovableTile)controller.GetTile(At(2, 7));
+		var M = (LevelMovableTile)controller.GetTile(At(4, 4));
 		game.Run("wait 1");
 		Assert.True(m.IsOut);
-		Assert.Equal(Pathfinding.emptyPosition, Pathfinding.Instance.PositionInDirection(At(0, 6), eDirection.South));
+		Assert.Equal(Pathfinding.emptyPosition, Pathfinding.Instance.PositionInDirection(At(1, 7), eDirection.South));
 
 		// Across the trigger: m comes in, M goes out; south through m, then west stops before M's gap.
 		string screen = game.Run("swipe 100 -100", "wait 2", "show");
 		Assert.False(m.IsOut);
 		Assert.True(M.IsOut);
-		Assert.Contains("M\n.#####.\n", screen.Replace("\r", ""));
+		Assert.Contains("M\n#.#####.\n", screen.Replace("\r", ""));
 		game.Run("swipe -100 -100", "wait 1.5");
-		Assert.Equal(At(3, 6), Player.LevelPosition);
+		Assert.Equal(At(4, 7), Player.LevelPosition);
 		game.Run("swipe -100 100", "wait 1.5");
-		Assert.Equal(At(3, 4), Player.LevelPosition);
+		Assert.Equal(At(4, 5), Player.LevelPosition);
 
 		// The trigger again: M comes back and the player walks on west onto it; again: it drops away under the player.
-		var trigger = (LevelTrigger)controller.GetTile(At(0, 4));
+		var trigger = (LevelTrigger)controller.GetTile(At(1, 5));
 		trigger.Toggle();
-		WaitFor(At(3, 3));
+		WaitFor(At(4, 4));
 		trigger.Toggle();
 		game.Run("wait 0.1");
 		Assert.True(Player == null);  // destroyed
