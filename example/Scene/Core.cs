@@ -312,4 +312,24 @@ namespace ShortFusedHost
 			};
 		}
 	}
+
+	// servers.json in the data folder: the addresses of the replacement servers the host runs, read by the game.
+	static class ServerSettings
+	{
+		public static void Write(string path, string key, string value)
+		{
+			Newtonsoft.Json.Linq.JObject settings = null;
+			try
+			{
+				if (System.IO.File.Exists(path))
+					settings = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(path));
+			}
+			catch (Exception)
+			{
+			}
+			settings = settings ?? new Newtonsoft.Json.Linq.JObject();
+			settings[key] = value;
+			System.IO.File.WriteAllText(path, settings.ToString());
+		}
+	}
 }

@@ -77,18 +77,7 @@ namespace ShortFusedHost
 			var r = Receiver;
 			r.StorePath = Path.Combine(dataDir, StoreFile);
 			var path = Path.Combine(dataDir, Metrics.SETTINGS_FILE);
-			JObject settings = null;
-			try
-			{
-				if (File.Exists(path))
-					settings = JObject.Parse(File.ReadAllText(path));
-			}
-			catch (Exception)
-			{
-			}
-			settings = settings ?? new JObject();
-			settings[Metrics.ENDPOINT_SETTING_KEY] = r.Address;
-			File.WriteAllText(path, settings.ToString());
+			ServerSettings.Write(path, Metrics.ENDPOINT_SETTING_KEY, r.Address);
 		}
 
 		// "metrics" commands: metrics | metrics start | metrics stop. Shows the receiver's state and what it took.

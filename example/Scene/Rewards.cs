@@ -329,18 +329,7 @@ namespace ShortFusedHost
 					s.Stop();
 			}
 			var path = Path.Combine(dataDir, NTPChecker.SettingsFile);
-			JObject settings = null;
-			try
-			{
-				if (File.Exists(path))
-					settings = JObject.Parse(File.ReadAllText(path));
-			}
-			catch (Exception)
-			{
-			}
-			settings = settings ?? new JObject();
-			settings[NTPChecker.ServerSettingKey] = s.Address;
-			File.WriteAllText(path, settings.ToString());
+			ServerSettings.Write(path, NTPChecker.ServerSettingKey, s.Address);
 		}
 
 		// "ntp" commands: ntp | ntp start | ntp stop | ntp offset 1d (also 26h, 90m, -1d, seconds).
