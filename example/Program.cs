@@ -17,7 +17,7 @@ namespace ShortFusedHost
 				else if (args[i] == "--help" || args[i] == "-h")
 				{
 					Console.WriteLine("usage: ShortFusedHost [--data DIR] [commands-file]");
-					Console.WriteLine("commands: wait S | click NAME | swipe DX DY | key KEY | show | pause | resume | quit");
+					Console.WriteLine("commands: wait S | click NAME | swipe DX DY | key KEY | show | pause | resume | quit | ntp [start|stop|offset T] | metrics [start|stop]");
 					return 0;
 				}
 				else
