@@ -20,10 +20,8 @@ public class CharacterTests : IDisposable
 	// A returning player (tutorials seen) with these coins and stars, on the main menu with the calendar closed.
 	Game Start(int coins, int stars = 0)
 	{
-		Directory.CreateDirectory(dir);
 		if (coins >= 0)
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"),
-				"{\"ints\":{\"FirstPlay\":0,\"TutorialShown\":1,\"Currency\":" + coins + ",\"TotalStars\":" + stars + "}}");
+			SavedGame.ReturningPlayer(dir, ("Currency", coins), ("TotalStars", stars));
 		UM_GameServiceManager.Reset();
 		var game = new Game(dir);
 		game.Start();

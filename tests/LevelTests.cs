@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using ShortFusedHost;
 using UnityEngine;
 using Xunit;
@@ -22,11 +21,7 @@ public class LevelTests : IDisposable
 	// The main menu of a player past the first play, with every tutorial seen.
 	void Menu()
 	{
-		var ints = new Dictionary<string, int> { { "FirstPlay", 0 }, { "TutorialShown", 1 } };
-		foreach (var tutorial in TutorialController.AllTutorials)
-			ints[tutorial] = 1;
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "playerprefs.json"), JsonSerializer.Serialize(new { ints }));
+		SavedGame.ReturningPlayer(dir);
 		game = new Game(dir);
 		game.Start();
 		Assert.Contains("state: Menu_Main", game.Run("wait 4", "show"));

@@ -45,13 +45,7 @@ public class ShopTests : IDisposable
 	// A player past the first play (every tutorial seen) with these saved ints and remote settings, on the main menu.
 	void Menu(object remote = null, params (string key, int value)[] ints)
 	{
-		var prefs = new Dictionary<string, int> { { "FirstPlay", 0 }, { "TutorialShown", 1 } };
-		foreach (var tutorial in TutorialController.AllTutorials)
-			prefs[tutorial] = 1;
-		foreach (var (key, value) in ints)
-			prefs[key] = value;
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "playerprefs.json"), JsonSerializer.Serialize(new { ints = prefs }));
+		SavedGame.ReturningPlayer(dir, ints);
 		if (remote != null)
 			File.WriteAllText(Path.Combine(dir, "remote_settings.json"), JsonSerializer.Serialize(remote));
 		game = new Game(dir);
