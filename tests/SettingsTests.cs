@@ -133,6 +133,8 @@ public class SettingsTests : IDisposable
 		Assert.NotNull(GameObject.Find("DailyReward"));
 		game.Run("key Escape");
 		Assert.Null(GameObject.Find("DailyReward"));
+		Assert.Contains("CloseShopButton", game.Run("click ShopButton", "show"));
+		Assert.DoesNotContain("CloseShopButton", game.Run("key Escape", "show"));
 		Assert.Contains("[ConfirmQuitPopupText] Quit Short Fused?", game.Run("key Escape", "show"));
 		Assert.DoesNotContain("QuitGameButton", game.Run("key Escape", "show"));
 		game.Run("click MusicButton", "key Escape", "click QuitGameButton");

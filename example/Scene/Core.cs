@@ -30,6 +30,7 @@ namespace ShortFusedHost
 			BuildSettings();
 			BuildShop();
 			BuildMetrics();
+			BuildBackButtons();
 			AutoFill();
 		}
 

@@ -22,8 +22,11 @@ namespace ShortFusedHost
 			Button("QuitGameButton", display, () => quit.QuitApplication());
 			CloseButton("CancelQuitButton", display, () => quit.ClosePanelPressed());
 			Set(menu, "ConfirmQuitPopup", quit);
+		}
 
-			// The back button presses the close button of each popup other areas made so far.
+		// The back button presses the close button of each popup (run once every area has made its popups).
+		void BuildBackButtons()
+		{
 			foreach (var popup in SceneInstances(typeof(PopUpPanel)).Cast<PopUpPanel>())
 			{
 				var panel = FindField(popup.GetType(), "DisplayPanel").GetValue(popup) as GameObject;
