@@ -98,6 +98,8 @@ public class EnemyTests : IDisposable
 		Assert.True(seeker.IsRespawning);
 		Assert.Equal(1, UserDetails.playerdetails.amountOfDetonators);
 		Assert.Equal(1, GameManager.Instance.sessionStats.enemiesKilled);
+		game.Run("click DetonatorButton");  // the only enemy is dead until it respawns: nothing spent
+		Assert.Equal(1, UserDetails.playerdetails.amountOfDetonators);
 
 		game.Run("wait 3.5", "click DetonatorButton", "wait 3.5");
 		Assert.Equal(0, UserDetails.playerdetails.amountOfDetonators);

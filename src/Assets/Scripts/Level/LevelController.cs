@@ -122,7 +122,7 @@ public class LevelController : MonoBehaviour
 			int count = 0;
 			foreach (var enemy in enemies)
 			{
-				if (enemy != null)
+				if (enemy != null && !enemy.IsRespawning)
 				{
 					count++;
 				}
