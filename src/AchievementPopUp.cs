@@ -29,6 +29,14 @@ public class AchievementPopUp : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        LevelController.OnLevelSpawned -= Show;
+        LevelController.OnLevelDespawning -= Hide;
+        GameManager.OnRoundBegin -= Hide;
+        GameManager.OnRoundEnd -= Hide;
+    }
+
     public void Show()
     {
         if (!UserDetails.ARCADEMODE) return;
@@ -89,10 +97,10 @@ public class AchievementPopUp : MonoBehaviour
             string coins_str = coins.ToString();
             RewardText.text = coins_str;
             RewardText2.text = coins_str;
-            if (coins_str.Length >= 3)
+            if (coins_str.Length >= 4)
             {
-                RewardText.text ="999";
-                RewardText2.text = "999";
+                RewardText.text ="9999";
+                RewardText2.text = "9999";
             }
             yield return new WaitForSecondsRealtime(0.05f);
         }

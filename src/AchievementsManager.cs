@@ -221,7 +221,7 @@ public class AchievementsManager : MonoBehaviour
         ActiveAchievementIndex = 0;
         foreach (Achievement a in AchievementsList)
         {
-            if ((a.Achieved == true) &&  (a.Claimed == true))
+            if ((a.Achieved == true) &&  (a.Claimed == true) && ActiveAchievementIndex < AchievementsList.Count - 1)
             {
                 ActiveAchievementIndex++;
             }
@@ -283,7 +283,7 @@ public class AchievementsManager : MonoBehaviour
 
     public bool GetAchieved()
     {
-        return AchievementsList[ActiveAchievementIndex].Achieved;
+        return AchievementsList[ActiveAchievementIndex].Achieved && !AchievementsList[ActiveAchievementIndex].Claimed;
     }
 
     public int GetReward()

@@ -26,6 +26,7 @@ public class CharacterTests : IDisposable
 		var game = new Game(dir);
 		game.Start();
 		game.Run("wait 5", "click CloseCalendarButton", "wait 1");
+		Engine.SceneObjects.First(go => go.name == "CharacterSelection").transform.position = new Vector3(6f, 0f, 0f);  // off the origin, as under a UI root
 		return game;
 	}
 

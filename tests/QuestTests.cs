@@ -45,6 +45,11 @@ public class QuestTests : IDisposable
 	public void QuestLevelGivesStarsForItsObjectivesAndUnlocksTheNext()
 	{
 		var game = OnOverworld(0);
+		// The home button's lock, once destroyed, is no longer told of menu changes.
+		var homeLock = UnityEngine.Object.FindObjectOfType<LockBackButton>();
+		UnityEngine.Object.Destroy(homeLock);
+		game.Run("wait 0.1");
+		Assert.DoesNotContain(homeLock, Listeners.Of(typeof(MenuManager), "OnMenuStateChanged"));
 		string screen = game.Run("show");
 		Assert.Contains("Level 1: current", screen);
 		Assert.Contains("Level 2: locked", screen);

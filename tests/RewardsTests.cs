@@ -227,4 +227,36 @@ public class RewardsTests : IDisposable
 		Assert.DoesNotContain("ClaimAchievementRewardButton", Buttons(screen));
 		Assert.True(AchievementsManager.AchievementsList[0].Claimed);
 	}
+
+	[Fact]
+	public void TheLastAchievementIsClaimedOnceAndItsPopUpLeavesTheLevelEventsWhenDestroyed()
+	{
+		// Every achievement done and claimed but the last.
+		ServerDay(0);
+		new Game(dir).Start();
+		PlayerPrefs.SetInt("TutorialShown", 1);
+		PlayerPrefs.SetInt("FirstPlay", 0);
+		var last = AchievementsManager.AchievementsList.Last().Name;
+		foreach (var a in AchievementsManager.AchievementsList)
+		{
+			PlayerPrefs.SetInt(a.Name, a.Target);
+			PlayerPrefs.SetString(a.Name + "Achieved", "True");
+			PlayerPrefs.SetString(a.Name + "Claimed", a.Name == last ? "False" : "True");
+		}
+		PlayerPrefs.Save();
+		Launch();
+		string screen = game.Run("click CloseCalendarButton", "click PlayButton", "wait 6", "show");
+		Assert.Contains("[AchievementText] DEFEATED / 128/128 ENEMIES", screen);
+		int coins = Coins(screen);
+		screen = game.Run("click ClaimAchievementButton", "wait 3", "show");
+		Assert.Equal(coins + 150, Coins(screen));
+		Assert.Contains("[AchievementText] DEFEAT / 128/128 ENEMIES", screen);
+		Assert.DoesNotContain("ClaimAchievementButton", Buttons(screen));
+
+		var popUp = UnityEngine.Object.FindObjectOfType<AchievementPopUp>();
+		UnityEngine.Object.Destroy(popUp.gameObject);
+		game.Run("wait 0.1");
+		Assert.DoesNotContain(popUp, Listeners.Of(typeof(LevelController), "OnLevelSpawned"));
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }

@@ -100,6 +100,9 @@ public class SettingsTests : IDisposable
 		float left = timer.GameTimer;
 		game.Run("wait 2");
 		Assert.Equal(left, timer.GameTimer);
+		// Sent to the background and back while paused: still paused.
+		Assert.Contains("[PausedText] PAUSED", game.Run("pause", "resume", "wait 1", "show"));
+		Assert.Equal(0f, Time.timeScale);
 		game.Run("key Escape");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(GameObject.Find("DetonatorButton").GetComponent<Collider>().enabled);
@@ -148,15 +151,15 @@ public class SettingsTests : IDisposable
 	{
 		var game = Started("\"TutorialShown\":1,\"FirstPlay\":0,\"HighestLevel\":5");
 		PlayLevel(game);
-		game.Run("click PauseButton", "click QuitButton", "click QuitYesButton", "wait 3");
+		game.Run("click PauseButton", "click QuitButton", "click QuitYesButton", "wait 2.2");
 		Assert.Contains("[RateMePopupText]", game.Run("show"));
 		var rateMe = UnityEngine.Object.FindObjectOfType<RateMe>();
-		game.Run("wait 1", "click RateMaybeButton", "wait 2");
+		game.Run("click RateMaybeButton", "wait 2");
 		Assert.DoesNotContain("[RateMePopupText]", game.Run("show"));
 		Assert.InRange((rateMe.PopUpTime - DateTime.UtcNow).TotalHours, 47.9, 48);
 
 		rateMe.PopUpTime = DateTime.UtcNow.AddSeconds(-1);  // 48 h later
-		game.Run("wait 3", "click RateNoButton");  // RateMe asks for the popup each frame for a second, so taps wait a little
+		game.Run("wait 3", "click RateNoButton");  // the popup opens a second after it is due
 		Assert.Contains("[FeedbackPopupText]", game.Run("show"));
 		Assert.Contains("OpenURL: http://www.rentalia.com/support/post-a-ticket/", game.Run("click FeedbackYesButton"));
 		Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.rentalia.shortfused", game.Run("wait 3", "click RateYesButton"));

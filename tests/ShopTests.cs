@@ -114,6 +114,10 @@ public class ShopTests : IDisposable
 	public void DoubleCoinsDoublesLaterCoinsAndIsRestored()
 	{
 		Menu();
+		// The offerwall's 100 coins count in on the shop panel; closing the shop part way still gives them all.
+		game.Run("click ShopButton", "wait 1", "click OfferwallButton", "wait 2", "click CloseShopButton", "wait 2");
+		Assert.Equal(100, Coins);
+		UserDetails.playerdetails.Currency = 0;
 		game.Run("click ShopButton", "wait 1");
 		UM_InAppPurchaseManager.TestPayNextPurchase = true;
 		string screen = game.Run("click ShopDoubleCoinsButton", "show");

@@ -347,7 +347,8 @@ namespace ShortFusedHost
 						Stop();
 						break;
 					case "offset":
-						Offset = parts.Length > 1 ? ParseOffset(parts[1]) : TimeSpan.Zero;
+						try { Offset = parts.Length > 1 ? ParseOffset(parts[1]) : TimeSpan.Zero; }
+						catch (FormatException) { goto default; }
 						break;
 					default:
 						return "usage: ntp [start | stop | offset SPAN]\n";

@@ -41,7 +41,7 @@ public class PowerupUpgradeWidget : MonoBehaviour
 		{
 			MusicManager.Instance.PlayUISound(MusicManager.eUISound.Negative);
 		}
-		if (flag2 || !flag)
+		else if (flag2 || !flag)
 		{
 			MusicManager.Instance.PlayUISound(MusicManager.eUISound.Negative);
 		}

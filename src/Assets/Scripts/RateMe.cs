@@ -18,6 +18,8 @@ public class RateMe : MonoBehaviour
 
 	public DateTime PopUpTime = DateTime.UtcNow;
 
+	private bool opening;
+
 	private void Awake()
 	{
 		if (PlayerPrefs.HasKey("RateMeDisabled"))
@@ -58,9 +60,10 @@ public class RateMe : MonoBehaviour
 		{
 			if (UserDetails.playerdetails.HighestLevel >= 5 && !this.Disabled && this.Triggered && !MenuManager.Instance.PopUpActivated)
 			{
-				if (MenuManager.Instance.MenuState == MenuManager.State.LevelComplete)
+				if (MenuManager.Instance.MenuState == MenuManager.State.LevelComplete && !this.opening)
 				{
-					Timer.In(1f, RateMePopUp.OpenPanelPressed, null);
+					this.opening = true;
+					Timer.In(1f, delegate { this.opening = false; RateMePopUp.OpenPanelPressed(); }, null);
 				}
 			}
 		}

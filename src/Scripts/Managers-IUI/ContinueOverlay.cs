@@ -53,7 +53,7 @@ public class ContinueOverlay : MonoBehaviour {
 			return;
 		}
 		var continueCost = UserDetails.ARCADEMODE ? ArcadeContinueCosts[continuesUsed] : ContinueCosts[continuesUsed] ;
-		if (continueCost < UserDetails.playerdetails.Currency) {
+		if (continueCost <= UserDetails.playerdetails.Currency) {
 			UserDetails.Instance.RemoveCoins(continueCost);
 			Continue();
 		}
@@ -108,6 +108,12 @@ public class ContinueOverlay : MonoBehaviour {
 	{
 		MenuManager.OnMenuStateChanged += OnMenuStateChanged;
 		AdsHelper.OnRewardVideoComplete += OnRewardVideoComplete;
+	}
+
+	void OnDestroy()
+	{
+		MenuManager.OnMenuStateChanged -= OnMenuStateChanged;
+		AdsHelper.OnRewardVideoComplete -= OnRewardVideoComplete;
 	}
 
 
@@ -171,7 +177,7 @@ public class ContinueOverlay : MonoBehaviour {
 		Debug.LogFormat("Continue.OnEnable: continuesUsed = {0}", continuesUsed);
 		var continueAvailable = UserDetails.ARCADEMODE ? continuesUsed < ArcadeContinueCosts.Length : continuesUsed < ContinueCosts.Length ;
 		var continueCost = !continueAvailable ? -1 : UserDetails.ARCADEMODE ? ArcadeContinueCosts[continuesUsed] : ContinueCosts[continuesUsed] ;
-		var canAfford = continueAvailable && continueCost < UserDetails.playerdetails.Currency;
+		var canAfford = continueAvailable && continueCost <= UserDetails.playerdetails.Currency;
 		var advertAvailable = AdsHelper.IsAvailable(AdsHelper.ePlacement.Default);
 		Debug.LogFormat("continueAvailable = {0}, continueCost = {3}, canAfford = {1}, advertAvailable = {2}", continueAvailable, canAfford, advertAvailable, continueCost);
 

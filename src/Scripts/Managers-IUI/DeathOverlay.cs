@@ -28,6 +28,11 @@ public class DeathOverlay : MonoBehaviour
 		AdsHelper.OnRewardVideoComplete += OnRewardVideoComplete;
 	}
 
+	void OnDestroy()
+	{
+		AdsHelper.OnRewardVideoComplete -= OnRewardVideoComplete;
+	}
+
 
 	void OnEnable ()
 	{
@@ -186,10 +191,10 @@ public class DeathOverlay : MonoBehaviour
 									RewardText.text = temp;
 									RewardText2.text = temp;
 
-									if (temp.Length >= 3)
+									if (temp.Length >= 4)
 									{
-										RewardText.text = "999";
-										RewardText2.text = "999";
+										RewardText.text = "9999";
+										RewardText2.text = "9999";
 									}
 									
 									yield return new WaitForSecondsRealtime(0.05f);

@@ -597,7 +597,8 @@ public class MenuManager : MonoBehaviour, IBackButtonHandler
 			return;
 		}
        
-        TertiaryAudioSource.PlayOneShot(ShieldBuySuccessful);
+        if (UserDetails.AudioOn)
+            TertiaryAudioSource.PlayOneShot(ShieldBuySuccessful);
 		UserDetails.Instance.RemoveCoins(detonatorPowerupCost);
 		UserDetails.playerdetails.amountOfDetonators += numberOfDetonatorsToBuy;
 	}
@@ -666,7 +667,7 @@ public class MenuManager : MonoBehaviour, IBackButtonHandler
 
 	void OnApplicationPause(bool isPaused)
 	{
-        if (isPaused)
+        if (isPaused && !GamePaused)
         {
             TogglePause();
         }

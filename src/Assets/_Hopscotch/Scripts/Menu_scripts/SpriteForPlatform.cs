@@ -12,7 +12,13 @@ public class SpriteForPlatform : MonoBehaviour
     #region Unity
     private void OnEnable()
     {
+#if UNITY_ANDROID
         string spriteToSet = android;
+#elif UNITY_IOS
+        string spriteToSet = iOS;
+#else
+        string spriteToSet = generic;
+#endif
         var sprite = GetComponent<tk2dSprite>();
         if (sprite)
         {

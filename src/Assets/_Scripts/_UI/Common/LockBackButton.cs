@@ -25,6 +25,11 @@ public class LockBackButton : MonoBehaviour
 		_iconColor = _iconSprite.color;
 	}
 	
+	void OnDestroy()
+	{
+		MenuManager.OnMenuStateChanged -= OnMenuStateChanged;
+	}
+	
 	void SetLocked(bool locked)
 	{
 		_uiItem.enabled			= !locked;

@@ -451,6 +451,7 @@ public class LevelComplete : MonoBehaviour
                     UserDetails.SetLevelScore( sessionStats.level, sessionStats.score );  //update the database level score
                     int level = sessionStats.level;
 
+                    NextLevelLockedByStars = false;
                     if ( GameManager.Instance.Levels.Length > level + 1 )
                     {
                         Level nextLevel = GameManager.Instance.Levels[level +1];
@@ -589,7 +590,8 @@ public class LevelComplete : MonoBehaviour
 
         Timer.In(0.1f, () =>
         {
-            GameStartPopUp.OpenPanelPressed();
+            if (!UserDetails.ARCADEMODE)
+                GameStartPopUp.OpenPanelPressed();
             GameManager.Instance.SpawnLevel(GameManager.Instance.CurrentLevel, true);
         });
 

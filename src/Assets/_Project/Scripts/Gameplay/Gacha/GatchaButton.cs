@@ -33,6 +33,11 @@ public class GatchaButton : MonoBehaviour
         MenuManager.OnCoinsBought += RefreshGatchaButton;
     }
 
+    private void OnDestroy()
+    {
+        MenuManager.OnCoinsBought -= RefreshGatchaButton;
+    }
+
     private void OnEnable()
     {
         RefreshGatchaButton();

@@ -263,7 +263,7 @@ public class CharacterSelectionUI : MonoBehaviour
             }
         }
 
-        transform.localPosition = Vector3.Lerp(transform.position, Vector3.left * scroll, Time.unscaledDeltaTime / 0.1f);
+        transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.left * scroll, Time.unscaledDeltaTime / 0.1f);
     }
 
     private void UpdateSelection(bool force = false)
@@ -281,8 +281,6 @@ public class CharacterSelectionUI : MonoBehaviour
 
                 if (i != index && UserDetails.AudioOn)
                     audioScrollSource.PlayOneShot(audioScroll);
-
-                break;
             }
         }
 
@@ -449,19 +447,19 @@ public class CharacterSelectionUI : MonoBehaviour
                 {
                     selectionCharacter.IsSelected = true;
                     scroll = i * spacing;
-                    transform.position = Vector3.left * scroll;
+                    transform.localPosition = Vector3.left * scroll;
                 }
-                else if(UserDetails.playerdetails.totalStars >= selectionCharacter.Character.Price && selectionCharacter.Character.PriceIsStars == true && selectionCharacter.Character.Unlocked == false)
+                else if(UserDetails.playerdetails.totalStars >= selectionCharacter.Character.Price && selectionCharacter.Character.PriceIsStars == true && selectionCharacter.Character.Unlocked == false && openAtSelectedCharacter == null)
                 {
                     selectionCharacter.IsSelected = true;
                     scroll = i * spacing;
-                    transform.position = Vector3.left * scroll;
+                    transform.localPosition = Vector3.left * scroll;
                 }
                 else if (selectionCharacter.Character == characterManager.CurrentCharacter && openAtSelectedCharacter == null)
                 {
                     selectionCharacter.IsSelected = true;
                     scroll = i * spacing;
-                    transform.position = Vector3.left * scroll;
+                    transform.localPosition = Vector3.left * scroll;
                 }
             }
 

@@ -25,6 +25,7 @@ public class CoinBoost : MonoBehaviour
     
 
 		private bool rewardAdQueued = false;
+		private int rewardCoinsLeft;
 		
 		public int RewardValue = 25;
 
@@ -48,6 +49,14 @@ public class CoinBoost : MonoBehaviour
 	void OnDisable()
 	{
 		StopAllCoroutines();
+		if (rewardCoinsLeft > 0)
+			UserDetails.Instance.AddCoins(rewardCoinsLeft, false);
+		rewardCoinsLeft = 0;
+	}
+
+	void OnDestroy()
+	{
+		AdsHelper.OnOfferwallComplete -= OnOfferwallComplete;
 	}
 	
 	public void ShowAdvert()
@@ -90,6 +99,7 @@ public class CoinBoost : MonoBehaviour
     {
         if (coins > 0)
         {
+            rewardCoinsLeft += coins;
             AnalyticsHelper.Instance.Event("Offer_Wall_Reward");
             yield return new WaitForSecondsRealtime(0.5f);
             if (UserDetails.AudioOn)
@@ -104,6 +114,7 @@ public class CoinBoost : MonoBehaviour
                 int removeamount = 1 + (coins / 10);
                 UserDetails.Instance.AddCoins(removeamount, false);
                 coins -= removeamount;
+                rewardCoinsLeft -= removeamount;
                 yield return new WaitForSecondsRealtime(0.05f);
             }
       
