@@ -31,8 +31,8 @@ namespace ShortFusedHost
 			return characters;
 		}
 
-		// CharacterSelectionUI scrolls its object (reading its world position as its local one, so the screen sits at the
-		// scene root, out of the scaled UI): one character every 4 units, a 400-pixel swipe moves one along.
+		// CharacterSelectionUI scrolls its object (the screen sits at the scene root, out of the scaled UI): one character
+		// every 4 units, a 400-pixel swipe moves one along.
 		void BuildCharacterSelection(Transform screen)
 		{
 			screen.SetParent(null, false);
