@@ -37,6 +37,7 @@ public class BitCollection : MonoBehaviour
             pos.y = transitionOffset;
 
             Go.killAllTweensWithTarget(t);
+            t.localScale = Vector3.one;
             Go.to(t,
                 duration: transitionDuration,
                 config: new GoTweenConfig()
@@ -97,6 +98,7 @@ public class BitCollection : MonoBehaviour
         for (int i = 0; i < order.Length; i++)
         {
             var t = bits[order[i]].transform;
+            var c = bitOrder[order[i]];
 
             Go.to(t,
                 duration: successDuration,
@@ -106,7 +108,9 @@ public class BitCollection : MonoBehaviour
                     .setDelay(i * successDuration)    // one at a time in a row
                     .onComplete((tween) =>
                     {
-                        ParticleParty();
+                        var p = Instantiate(particleEffect, null, true);
+                        p.transform.position = t.position;
+                        Bit.SetBitParticleSystem(p, c);
                         Go.to(t,
                             duration: successDuration,
                             config: new GoTweenConfig()
