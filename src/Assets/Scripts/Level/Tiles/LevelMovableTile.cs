@@ -7,6 +7,7 @@ public class LevelMovableTile : LevelTile
 
     public bool IsOut { get; private set; }
     private Vector3 _cachedPosition;
+    private bool _moving;
     [SerializeField]
     private float _height = 0.5f;
     [SerializeField]
@@ -14,12 +15,14 @@ public class LevelMovableTile : LevelTile
 
     public void MoveOut()
     {
-        StartCoroutine(Move(transform.localPosition - new Vector3(0, _height, 0)));
+        StopAllCoroutines();
+        StartCoroutine(Move((_moving ? _cachedPosition : transform.localPosition) - new Vector3(0, _height, 0)));
     }
 
     public void MoveIn()
     {
-        StartCoroutine(Move(transform.localPosition + new Vector3(0, _height, 0)));
+        StopAllCoroutines();
+        StartCoroutine(Move((_moving ? _cachedPosition : transform.localPosition) + new Vector3(0, _height, 0)));
     }
 
     public void SetMaterial(Material mat)
@@ -34,6 +37,8 @@ public class LevelMovableTile : LevelTile
     private IEnumerator Move(Vector3 target)
     {
         Vector3 start = transform.localPosition;
+        _cachedPosition = target;
+        _moving = true;
         float countedTime = 0;
         while (countedTime < _time)
         {
@@ -42,6 +47,7 @@ public class LevelMovableTile : LevelTile
             transform.localPosition = Vector3.Lerp(start, target, t);
             yield return null;
         }
+        _moving = false;
     }
 
     public void OnSwitchToggle(LevelTrigger trigger)
