@@ -184,6 +184,10 @@ public class Player : MonoBehaviour, ILevelPosition
         {
             this.inputDuration += Time.deltaTime;
         }
+        else
+        {
+            this.inputDuration = 0f;
+        }
 
         if (Input.GetMouseButtonUp(0) || inputDuration > 0.25f)
         {
