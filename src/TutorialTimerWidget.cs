@@ -46,6 +46,9 @@ public class TutorialTimerWidget : MonoBehaviour
             fuseInstances[i].SetActive(i < fuseIndex);
             fuseInstances[i].GetComponent<tk2dSprite>().color = clr;
         }
-        fire.localPosition = fuseInstances[fuseIndex].transform.localPosition;
+        if (fuseInstances.Length > 0)
+        {
+            fire.localPosition = fuseInstances[fuseIndex].transform.localPosition;
+        }
     }
 }

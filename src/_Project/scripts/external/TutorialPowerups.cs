@@ -150,8 +150,10 @@ public class TutorialPowerups : ITutorial
         powerup.transform.localPosition = new Vector3(0f, 0f, 1f);
 
         shield.SetActive(false);
+        Go.killAllTweensWithTarget(shieldHand);
 
         timerWidget.gameObject.SetActive(false);
+        Go.killAllTweensWithTarget(timerHand);
 
         coin1.SetActive(false);
         coin2.SetActive(false);
