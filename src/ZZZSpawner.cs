@@ -14,6 +14,7 @@ public class ZZZSpawner : MonoBehaviour
 		
 		if (!Spawn)
 		{
+			StopAllCoroutines();
 			StartCoroutine(SpawnZ());
 		}
 
