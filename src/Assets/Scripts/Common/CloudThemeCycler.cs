@@ -18,6 +18,11 @@ public class CloudThemeCycler : MonoBehaviour
         _cloudSprites = GetComponentsInChildren<tk2dSprite>();
     }
 
+    private void OnDestroy()
+    {
+        Bit.OnBitCollected -= OnBitCollected;
+    }
+
     private void OnBitCollected(Bit b)
     {
         _time = 0.5f;
