@@ -31,7 +31,7 @@ public class ScorePulse : MonoBehaviour
 
     public void PulseScale(bool PauseScale = false)
     {
-        if (PauseScale)
+        if (!PauseScale)
         {
             ScaleUp();
             return;
