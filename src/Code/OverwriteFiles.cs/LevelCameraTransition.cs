@@ -20,8 +20,8 @@ public class LevelCameraTransition : MonoBehaviour {
         };
     }
 
-    void TryTransitionIn() { StartCoroutine(TransitionCamera(_maxOrtho, _minOrtho, 0.5f)); }
-    void TryTransitionOut() { StartCoroutine(TransitionCamera(_minOrtho, _maxOrtho, 0.25f)); }
+    void TryTransitionIn() { StopAllCoroutines(); StartCoroutine(TransitionCamera(_maxOrtho, _minOrtho, 0.5f)); }
+    void TryTransitionOut() { StopAllCoroutines(); StartCoroutine(TransitionCamera(_minOrtho, _maxOrtho, 0.25f)); }
 
     IEnumerator TransitionCamera(float start, float end, float transition)
     {
