@@ -190,13 +190,18 @@ public class EnemyTests : IDisposable
 		float fuse = Fuse.GameTimer;
 		game.Run("wait 4");
 		Assert.True(Fuse.GameTimer >= fuse);
+
+		// Another Timer powerup a second before the first runs out: the fuse stays stopped for the whole of the second.
+		Fuse.PauseTimer(Powerup.GetPowerupDuration(Powerup.ePowerupType.Timer));
+		game.Run("wait 4");
+		Assert.True(Fuse.GameTimer >= fuse);
 		fuse = Fuse.GameTimer;
 		game.Run("wait 3");
 		Assert.True(Fuse.GameTimer < fuse - 1f);
 	}
 
 	[Fact]
-	public void CoinThiefTakesCoinsAndDropsThemWhenCaught()
+	public void CoinThiefTakesCoinsItCanReachAndDropsThemWhenCaught()
 	{
 		Play(8);
 		var thief = All<CoinThief>().Single();
@@ -210,6 +215,16 @@ public class EnemyTests : IDisposable
 		Assert.Equal(coins + taken, UserDetails.playerdetails.Currency);
 		Assert.Equal(1, GameManager.Instance.sessionStats.coinsThiefsKilled);
 		Assert.Equal("InGame_Active", State);
+		Assert.Equal(0, Engine.ExceptionCount);
+
+		// Quest level 29: the thief blown up, the player on (4, 3) walls off the coins west of it;
+		// respawned, the thief goes for the coin at (6, 7) that it can reach.
+		Menu(0, detonators: 1);
+		MenuManager.Instance.MenuState = MenuManager.State.PreGame_Display;
+		GameManager.Instance.SpawnLevel(28, true);
+		game.Run("wait 1.5", "click StartButton", "swipe 100 -100", "click DetonatorButton", "wait 0.2", "swipe -100 -100", "wait 6");
+		Assert.Equal(4 * 9 + 3, Player.LevelPosition);
+		Assert.DoesNotContain(LevelController.Instance.GetActiveCoins(), coin => coin.LevelPosition == 6 * 9 + 7);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ShortFusedHost;
 using UnityEngine;
 using Xunit;
@@ -164,7 +165,13 @@ public class LevelTests : IDisposable
 	public void TeleportersTakeThePlayerToTheirPartnerAndBack()
 	{
 		Play(2);  // "Jump Across": A at (0, 3), its partner a at (0, 5)
-		string screen = game.Run("swipe 100 -100", "wait 1.5", "show");
+		game.Run("swipe 100 -100");
+		for (int frame = 0; frame < 30; frame++)
+		{
+			game.Run("wait 0.0167");
+			Assert.Equal(eDirection.East, Player.FacingDirection);  // walking east, on every tile
+		}
+		string screen = game.Run("wait 1", "show");
 		Assert.Equal(At(0, 5), Player.LevelPosition);
 		Assert.Contains("...T#P..\n", screen.Replace("\r", "").Replace(',', '.'));
 
@@ -206,7 +213,7 @@ public class LevelTests : IDisposable
 	}
 
 	[Fact]
-	public void TheFuseRunningOutKillsThePlayer()
+	public void TheFuseRunningOutKillsThePlayerAndTheDestroyedHudLeavesTheStaticEvents()
 	{
 		Play(0);
 		string screen = game.Run("swipe 100 100", "wait 20", "show");
@@ -216,5 +223,24 @@ public class LevelTests : IDisposable
 		Assert.Equal("InGame_Continue", State);
 		Assert.Contains("fuse: 0 s", game.Run("show"));
 		Assert.Equal(0, Engine.ExceptionCount);
+
+		// The fuse, the level number and the swipe hint destroyed (as a scene reload does): no static event holds them.
+		var gone = new Component[] { Timer, Find<LevelCountDisplay>(), Find<SwipingHand>() };
+		foreach (var component in gone)
+			UnityEngine.Object.Destroy(component.gameObject);
+		game.Run("wait 0.1");
+		foreach (var (type, name) in new[] { (typeof(Player), "OnShieldApplied"), (typeof(Player), "OnPlayerDespawn"), (typeof(Player), "OnPlayerSpawned"),
+			(typeof(Player), "OnPlayerReceivedInput"), (typeof(LevelController), "OnLevelSpawning"), (typeof(LevelController), "OnLevelSpawned"),
+			(typeof(LevelController), "OnLevelDespawning"), (typeof(GameManager), "OnRoundBegin") })
+		{
+			var handlers = (Delegate)type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+			Assert.DoesNotContain(handlers?.GetInvocationList() ?? Array.Empty<Delegate>(), d => gone.Any(c => ReferenceEquals(c, d.Target)));
+		}
+	}
+
+	// The scene's component of type T, on an active object or not.
+	static T Find<T>() where T : Component
+	{
+		return Engine.SceneObjects.Select(go => go.GetComponent<T>()).First(c => c != null);
 	}
 }

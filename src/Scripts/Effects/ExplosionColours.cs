@@ -8,8 +8,7 @@ public class ExplosionColours : MonoBehaviour {
 
 	public void SetColors(Color color1, Color color2) {
 		var main = particles.main;
-		gradient.colorMin = color1;
-		gradient.colorMax = color2;
+		gradient = new ParticleSystem.MinMaxGradient(color1, color2);
 		main.startColor = gradient;
 	}
 }

@@ -128,7 +128,7 @@ public class CoinThief : Enemy {
 		for (int i = 0; i < count; i++) {
 			Coin coin = coins[i];
 			int[] path = Pathfinding.Instance.PathToPositionAgainstPlayer(LevelPosition, coin.LevelPosition);
-			if (route == null || path.Length < route.Length) {
+			if (path.Length > 0 && (route == null || path.Length < route.Length)) {
 				route = path;
 			}
 		}

@@ -135,7 +135,7 @@ public class Pathfinding
 
         if (fromY == toY)
         {
-            return (fromX < toX) ? eDirection.West : eDirection.East;
+            return (fromX < toX) ? eDirection.East : eDirection.West;
         }
 
         return eDirection.None;

@@ -96,7 +96,8 @@ public class PlayerFuse : MonoBehaviour
                 continue;
             }
 
-            Vector3 sourcePos = this.segments[i].position;
+            //The flame's point on the fuse, without its offset
+            Vector3 sourcePos = this.segments[i].position - (i + 1 == this.segments.Length ? flameOffset : Vector3.zero);
             Vector3 targetPos = this.segments[i-1].position;
             sourcePos.y = targetPos.y;
 

@@ -11,9 +11,9 @@ public class SwipingHand : MonoBehaviour
     #region Unity
     private void Awake()
     {
-        Player.OnPlayerDespawn += player => gameObject.SetActive(false);
+        Player.OnPlayerDespawn += Hide;
         Player.OnPlayerSpawned += CheckSetActive;
-        Player.OnPlayerReceivedInput += player => gameObject.SetActive(false);
+        Player.OnPlayerReceivedInput += Hide;
         _renderer = GetComponent<Renderer>();
         gameObject.SetActive(false);
     }
@@ -25,9 +25,21 @@ public class SwipingHand : MonoBehaviour
         gameObject.SetActive(true);
     }
 
+    private void Hide(Player player)
+    {
+        gameObject.SetActive(false);
+    }
+
     private void OnDisable()
     {
         Go.killAllTweensWithTarget(transform);
+    }
+
+    private void OnDestroy()
+    {
+        Player.OnPlayerDespawn -= Hide;
+        Player.OnPlayerSpawned -= CheckSetActive;
+        Player.OnPlayerReceivedInput -= Hide;
     }
 
     private void OnEnable()

@@ -61,7 +61,10 @@ public class LevelTimer : MonoBehaviour
 		TimerDisplayText.color = pausedColor;
 		
 		if (pauseDuration > 0f) {
-			Timer.In(pauseDuration, UnpauseTimer, timerPaused);
+			if (timerPaused != null) {
+				timerPaused.Cancel();
+			}
+			timerPaused = Timer.In(pauseDuration, UnpauseTimer, timerPaused);
 		}
 	}
 	
@@ -154,6 +157,15 @@ public class LevelTimer : MonoBehaviour
 		FuseSections.Reverse();
 		Reset();
 	}
+
+	void OnDestroy()
+	{
+		Player.OnShieldApplied -= CancelTimerPowerup;
+		LevelController.OnLevelSpawning -= Reset;
+		if (timerPaused != null) {
+			timerPaused.Cancel();
+		}
+	}
 	
 	void Update()
 	{
@@ -181,7 +193,7 @@ public class LevelTimer : MonoBehaviour
 			if (GameTimer <= 0f) {
 				OnTimeRanOut();
 				
-			} else if (InWarningTime()) {
+			} else if (InWarningTime() && !paused) {
 				OnTimeRunningOut();
 			}
 		}

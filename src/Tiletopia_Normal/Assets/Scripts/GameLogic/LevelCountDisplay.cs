@@ -55,6 +55,13 @@ public class LevelCountDisplay : MonoBehaviour
         GameManager.OnRoundBegin                  += Hide;
     }
 
+    private void OnDestroy()
+    {
+        LevelController.OnLevelSpawned            -= Show;
+        LevelController.OnLevelDespawning         -= Hide;
+        GameManager.OnRoundBegin                  -= Hide;
+    }
+
     private void Update()
     {
         if ( UserDetails.PlayerMoved )
