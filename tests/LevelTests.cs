@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ShortFusedHost;
 using UnityEngine;
 using Xunit;
@@ -232,10 +231,7 @@ public class LevelTests : IDisposable
 		foreach (var (type, name) in new[] { (typeof(Player), "OnShieldApplied"), (typeof(Player), "OnPlayerDespawn"), (typeof(Player), "OnPlayerSpawned"),
 			(typeof(Player), "OnPlayerReceivedInput"), (typeof(LevelController), "OnLevelSpawning"), (typeof(LevelController), "OnLevelSpawned"),
 			(typeof(LevelController), "OnLevelDespawning"), (typeof(GameManager), "OnRoundBegin") })
-		{
-			var handlers = (Delegate)type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
-			Assert.DoesNotContain(handlers?.GetInvocationList() ?? Array.Empty<Delegate>(), d => gone.Any(c => ReferenceEquals(c, d.Target)));
-		}
+			Assert.DoesNotContain(Listeners.Of(type, name), target => gone.Any(c => ReferenceEquals(c, target)));
 	}
 
 	// The scene's component of type T, on an active object or not.
