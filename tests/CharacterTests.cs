@@ -1,4 +1,4 @@
-// Characters and gacha (issue 6): buy, select and win characters through the host's scene; then the rules of prices, selection, rolls and prizes.
+// Characters and gacha: buy, select and win characters through the host's scene; then the rules of prices, selection, rolls and prizes.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Enemies and powerups (issue 4): the continue offer, the detonator, upgrades, a chase; then the rules under them.
+// Enemies and powerups: the continue offer, the detonator, upgrades, a chase; then the rules under them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,8 +48,6 @@ public class EnemyTests : IDisposable
 	}
 
 	static LevelTimer Fuse { get { return GameManager.Instance.levelTimer; } }
-
-	// Jobs
 
 	[Fact]
 	public void SeekerChasesAndCatchesThePlayer()

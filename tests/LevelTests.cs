@@ -1,4 +1,4 @@
-// Levels and the arcade (issue 3): an arcade run through the host's scene; then the rules it rests on.
+// Levels and the arcade: an arcade run through the host's scene; then the rules it rests on.
 using System;
 using System.Collections.Generic;
 using System.IO;

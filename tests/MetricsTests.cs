@@ -1,4 +1,4 @@
-// BI metrics (issue 10): events reach the collection server (the receiver) with consent, wait on disk while it is down; the queues' rules.
+// BI metrics: events reach the collection server (the receiver) with consent, wait on disk while it is down; the queues' rules.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Quest (issue 5): the overworld, a quest level to its stars, a bonus level, level tutorials; the objective, unlock and 24 h rules.
+// Quest: the overworld, a quest level to its stars, a bonus level, level tutorials; the objective, unlock and 24 h rules.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Rewards (issue 7): the daily reward bomb, the calendar by the NTP replacement's days, arcade achievements; then their rules.
+// Rewards: the daily reward bomb, the calendar by the NTP replacement's days, arcade achievements; then their rules.
 using System;
 using System.IO;
 using System.Linq;

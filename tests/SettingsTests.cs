@@ -1,4 +1,4 @@
-// Settings (issue 8): music and sound toggles, pause and quit a level, the back button, rate-me; then MusicManager's,
+// Settings: music and sound toggles, pause and quit a level, the back button, rate-me; then MusicManager's,
 // RateMe's and BackButtonController's rules.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stores and services (issue 9): shop and billing, ads, Facebook, game services, sharing and cross promotion through the
+// Stores and services: shop and billing, ads, Facebook, game services, sharing and cross promotion through the
 // host's scene; then the rules: consumables, Boom Bank limits, ad offers when no ad is there, forced-ad counters per mode.
 using System;
 using System.Collections.Generic;
@@ -75,8 +75,6 @@ public class ShopTests : IDisposable
 	static string State { get { return MenuManager.Instance.MenuState.ToString(); } }
 	static int Coins { get { return UserDetails.playerdetails.Currency; } }
 	static string[] Buttons(string screen) { return screen.Split('\n').First(l => l.StartsWith("buttons: ")).Substring(9).Split(", "); }
-
-	// Jobs
 
 	[Fact]
 	public void ShopPurchasesAnswerUnpaidUnlessATestPays()

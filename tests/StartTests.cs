@@ -1,4 +1,4 @@
-// Start (issue 2): the first start runs the splash into the first-play tutorials; once they were shown, a restart goes to the main menu.
+// Start: the first start runs the splash into the first-play tutorials; once they were shown, a restart goes to the main menu.
 using System;
 using System.IO;
 using ShortFusedHost;

@@ -1,5 +1,5 @@
 // The host's scene: enemy prefabs ("Enemies/<kind>"), the powerups' "PowerupEffects/<type>", the powerup bar,
-// the continue overlay's panels, the detonator button, and the powerup shop (upgrades, detonator packs) (issue 4).
+// the continue overlay's panels, the detonator button, and the powerup shop (upgrades, detonator packs).
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The host's scene: the shipped levels, themes and words, the prefabs LevelController spawns, and the in-game HUD (issue 3).
+// The host's scene: the shipped levels, themes and words, the prefabs LevelController spawns, and the in-game HUD.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// The host's scene: the overworld (its level and bonus level tile prefabs) and the level-complete screen (issue 5).
+// The host's scene: the overworld (its level and bonus level tile prefabs) and the level-complete screen.
 using System.Linq;
 using UnityEngine;
 

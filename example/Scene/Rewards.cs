@@ -1,5 +1,5 @@
 // The host's scene: daily reward bomb and screen, calendar reward popup, achievement pop-up in play and on the
-// level-complete screen (DeathOverlay), the shop's daily-rewards button; the NTP replacement NTPChecker asks (issue 7).
+// level-complete screen (DeathOverlay), the shop's daily-rewards button; the NTP replacement NTPChecker asks.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,5 +1,5 @@
 // The host's scene: music and sound (MusicManager's sources and clips), the settings menu (toggles, credits,
-// data usage, links), the consent, rate-me and confirm-quit popups, the pause menu's quit, back-button handlers (issue 8).
+// data usage, links), the consent, rate-me and confirm-quit popups, the pause menu's quit, back-button handlers.
 using System.Linq;
 using UnityEngine;
 

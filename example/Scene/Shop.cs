@@ -1,5 +1,5 @@
 // The host's scene: the shop popup (coin pack, Boom Bank, double coins, offerwall, restore, prices), the price of the
-// death overlay's double coins, the share button of the level-complete screen, and what the stand-ins show (issue 9).
+// death overlay's double coins, the share button of the level-complete screen, and what the stand-ins show.
 using System;
 using System.Globalization;
 using UnityEngine;
