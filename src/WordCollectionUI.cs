@@ -32,12 +32,12 @@ public class WordCollectionUI : MonoBehaviour
 		}
 		IsShown = false;
 		for (int i = 0; i < letters.Length; i++) {
-			Transform transform = letters[i].transform;
-			Vector3 localPosition = transform.localPosition;
-			localPosition.x = 35f;
-			Go.killAllTweensWithTarget(transform);
+			Transform letterTransform = letters[i].transform;
+			Vector3 localPosition = letterTransform.localPosition;
+			localPosition.x = transitionOffset;
+			Go.killAllTweensWithTarget(letterTransform);
 
-			Go.to(transform, 0.4f, new GoTweenConfig().localPosition(localPosition).setEaseType(GoEaseType.QuadOut).setDelay((float)(this.letterOrder.Length - i - 1) * 0.125f));
+			Go.to(letterTransform, transitionDuration, new GoTweenConfig().localPosition(localPosition).setEaseType(GoEaseType.QuadOut).setDelay((this.letterOrder.Length - i - 1) * transitionTimeOffset));
 		}
 	}
 
@@ -47,82 +47,82 @@ public class WordCollectionUI : MonoBehaviour
 			return;
 		}
 		IsShown = true;
-		int num = Mathf.Min(letterOrder.Length, letters.Length);
+		int count = Mathf.Min(letterOrder.Length, letters.Length);
 
-		for (int j = 0; j < num; j++) {
-			Transform transform = letters[j].transform;
-			Vector3 localPosition = transform.localPosition;
-			localPosition.x = -35f;
-			transform.localPosition = localPosition;
+		for (int j = 0; j < count; j++) {
+			Transform letterTransform = letters[j].transform;
+			Vector3 localPosition = letterTransform.localPosition;
+			localPosition.x = -transitionOffset;
+			letterTransform.localPosition = localPosition;
 
-			localPosition.x = -((float)(num - 1) / 2f) * spacing + spacing * j;
+			localPosition.x = -((count - 1) / 2f) * spacing + spacing * j;
 
-			Go.killAllTweensWithTarget(transform);
+			Go.killAllTweensWithTarget(letterTransform);
 
-			Go.to(transform, 0.4f, new GoTweenConfig().localPosition(localPosition).setEaseType(GoEaseType.QuadOut).setDelay((float)(num - j - 1) * 0.125f));
+			Go.to(letterTransform, transitionDuration, new GoTweenConfig().localPosition(localPosition).setEaseType(GoEaseType.QuadOut).setDelay((count - j - 1) * transitionTimeOffset));
 		}
 	}
 
-	private void SetLetterMesh(tk2dTextMesh meshFilter, char character)
+	private void SetLetterMesh(tk2dTextMesh textMesh, char character)
 	{
-		meshFilter.text = character.ToString();
+		textMesh.text = character.ToString();
 	}
 
 	private void OnAllLettersCollected()
 	{
 		if (!IsShown)
 			return;
-		int[] array = new int[Mathf.Min(letterOrder.Length, letters.Length)];
-		for (int i = 0; i < array.Length; i++) {
-			array[i] = i;
+		int[] shuffledIndices = new int[Mathf.Min(letterOrder.Length, letters.Length)];
+		for (int i = 0; i < shuffledIndices.Length; i++) {
+			shuffledIndices[i] = i;
 		}
-		HyperExtensions.Shuffle<int>(array);
+		HyperExtensions.Shuffle<int>(shuffledIndices);
 		
 		if (UserDetails.AudioOn && letterRewardAudioClip)
 		{
 			AudioSource.PlayClipAtPoint(letterRewardAudioClip, Vector3.zero);
 		}
 		
-		for (int j = 0; j < array.Length; j++) {
-			letters[array[j]].GetComponent<ColourCycle>().enabled = true;
-			Transform transform = letters[array[j]].transform;
-			Go.to(transform, 0.25f, new GoTweenConfig().scale(2f).setEaseType(GoEaseType.BackOut).setDelay((float)j * 0.25f).onComplete(delegate(AbstractGoTween tween) {
-				Go.to(transform, 0.25f, new GoTweenConfig().scale(normalSize).setEaseType(GoEaseType.BackOut).setDelay(0.05f));
+		for (int j = 0; j < shuffledIndices.Length; j++) {
+			letters[shuffledIndices[j]].GetComponent<ColourCycle>().enabled = true;
+			Transform letterTransform = letters[shuffledIndices[j]].transform;
+			Go.to(letterTransform, successDuration, new GoTweenConfig().scale(successSize).setEaseType(GoEaseType.BackOut).setDelay(j * successTimeOffset).onComplete(delegate(AbstractGoTween tween) {
+				Go.to(letterTransform, successDuration, new GoTweenConfig().scale(normalSize).setEaseType(GoEaseType.BackOut).setDelay(scaleDelay));
 			}));
 		}
 		
-		Timer.In(0.25f * array.Length, new Timer.Callback(AnimateAgain), null);
+		Timer.In(successTimeOffset * shuffledIndices.Length, new Timer.Callback(AnimateAgain), null);
 	}
 	
 	public void AnimateAgain()
 	{
 		int count = Mathf.Min(letterOrder.Length, letters.Length);
-		var array = new int[count];
-		for (int i = 0; i < array.Length; i++) {
-			array[i] = i;
+		var shuffledIndices = new int[count];
+		for (int i = 0; i < shuffledIndices.Length; i++) {
+			shuffledIndices[i] = i;
 		}
-		HyperExtensions.Shuffle<int>(array);
+		HyperExtensions.Shuffle<int>(shuffledIndices);
 		for (int j = 0; j < count; j++) {
-			Transform transform = letters[array[j]].transform;
-			Go.to(transform, 0.25f, new GoTweenConfig().scale(2f).setEaseType(GoEaseType.BackOut).setDelay((float)j * 0.25f).onComplete(delegate(AbstractGoTween tween) {
-				Go.to(transform, 0.25f, new GoTweenConfig().scale(normalSize).setEaseType(GoEaseType.BackOut).setDelay(0.05f));
+			Transform letterTransform = letters[shuffledIndices[j]].transform;
+			Go.to(letterTransform, successDuration, new GoTweenConfig().scale(successSize).setEaseType(GoEaseType.BackOut).setDelay(j * successTimeOffset).onComplete(delegate(AbstractGoTween tween) {
+				Go.to(letterTransform, successDuration, new GoTweenConfig().scale(normalSize).setEaseType(GoEaseType.BackOut).setDelay(scaleDelay));
 			}));
 		}
-		Timer.In(0.25f * count, new Timer.Callback(StopAnimation), null);
+		Timer.In(successTimeOffset * count, new Timer.Callback(StopAnimation), null);
 	}
 	
 	public void StopAnimation()
 	{
 		int count = Mathf.Min(letterOrder.Length, letters.Length);
-		var array = new int[count];
-		for (int i = 0; i < array.Length; i++) {
-			array[i] = i;
+		var shuffledIndices = new int[count];
+		for (int i = 0; i < shuffledIndices.Length; i++) {
+			shuffledIndices[i] = i;
 		}
-		HyperExtensions.Shuffle<int>(array);
+		HyperExtensions.Shuffle<int>(shuffledIndices);
 		for (int j = 0; j < count; j++) {
-			letters[array[j]].transform.localScale = new Vector3(normalSize, normalSize, normalSize);
-			letters[array[j]].GetComponent<ColourCycle>().enabled = false;
-			letters[array[j]].GetComponent<ColourCycle>().SetColourManually(Color.white);
+			letters[shuffledIndices[j]].transform.localScale = new Vector3(normalSize, normalSize, normalSize);
+			letters[shuffledIndices[j]].GetComponent<ColourCycle>().enabled = false;
+			letters[shuffledIndices[j]].GetComponent<ColourCycle>().SetColourManually(Color.white);
 		}
 	}
 
@@ -150,10 +150,10 @@ public class WordCollectionUI : MonoBehaviour
 
 			for (int i = 0, n = word.Length; i < n; i++) {
 				SetLetterMesh(letters[i], word[i]);
-				Transform transform = letters[i].transform;
+				Transform letterTransform = letters[i].transform;
 
-				Go.to(transform, scaleDuration, new GoTweenConfig().scale(2f).setEaseType(GoEaseType.BackOut).onComplete(delegate(AbstractGoTween tween) {
-					Go.to(transform, scaleDuration, new GoTweenConfig().scale(normalSize).setEaseType(GoEaseType.BackOut).setDelay(0.05f));
+				Go.to(letterTransform, scaleDuration, new GoTweenConfig().scale(scaleSize).setEaseType(GoEaseType.BackOut).onComplete(delegate(AbstractGoTween tween) {
+					Go.to(letterTransform, scaleDuration, new GoTweenConfig().scale(normalSize).setEaseType(GoEaseType.BackOut).setDelay(scaleDelay));
 				}));
 			}
 		}
@@ -162,10 +162,10 @@ public class WordCollectionUI : MonoBehaviour
 	private void Awake()
 	{
 		for (int i = 0; i < letters.Length; i++) {
-			Transform transform = letters[i].transform;
-			Vector3 localPosition = transform.localPosition;
-			localPosition.x = -35f;
-			transform.localPosition = localPosition;
+			Transform letterTransform = letters[i].transform;
+			Vector3 localPosition = letterTransform.localPosition;
+			localPosition.x = -transitionOffset;
+			letterTransform.localPosition = localPosition;
 		}
 
 		Letter.OnLetterCollected += OnLetterCollected;

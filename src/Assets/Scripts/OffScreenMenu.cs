@@ -66,7 +66,7 @@ public class OffScreenMenu : MonoBehaviour
 	private void OpenMenu()
 	{
 		Initialize();
-		if (!(lastOpenedTimer > menuOpenTime + 0.1f * (float)menuElements.Count))
+		if (!(lastOpenedTimer > menuOpenTime + individualElementDelay * menuElements.Count))
 		{
 			return;
 		}
@@ -76,23 +76,23 @@ public class OffScreenMenu : MonoBehaviour
 		{
 			if (i == 0)
 			{
-				Timer.In(0.1f * (float)i, TweenInElement1, null);
+				Timer.In(individualElementDelay * i, TweenInElement1, null);
 			}
 			if (i == 1)
 			{
-				Timer.In(0.1f * (float)i, TweenInElement2, null);
+				Timer.In(individualElementDelay * i, TweenInElement2, null);
 			}
 			if (i == 2)
 			{
-				Timer.In(0.1f * (float)i, TweenInElement3, null);
+				Timer.In(individualElementDelay * i, TweenInElement3, null);
 			}
 			if (i == 3)
 			{
-				Timer.In(0.1f * (float)i, TweenInElement4, null);
+				Timer.In(individualElementDelay * i, TweenInElement4, null);
 			}
 			if (i == 4)
 			{
-				Timer.In(0.1f * (float)i, TweenInElement5, null);
+				Timer.In(individualElementDelay * i, TweenInElement5, null);
 			}
 		}
 		RotateRight();
@@ -101,7 +101,7 @@ public class OffScreenMenu : MonoBehaviour
 	public void CloseMenu()
 	{
 		Initialize();
-		if (!(lastOpenedTimer > menuOpenTime + 0.1f * (float)menuElements.Count))
+		if (!(lastOpenedTimer > menuOpenTime + individualElementDelay * menuElements.Count))
 		{
 			return;
 		}
@@ -111,23 +111,23 @@ public class OffScreenMenu : MonoBehaviour
 		{
 			if (i == 0)
 			{
-				Timer.In(0.1f * (float)menuElements.Count - 0.1f * (float)i, TweenOutElement1, null);
+				Timer.In(individualElementDelay * menuElements.Count - individualElementDelay * i, TweenOutElement1, null);
 			}
 			if (i == 1)
 			{
-				Timer.In(0.1f * (float)menuElements.Count - 0.1f * (float)i, TweenOutElement2, null);
+				Timer.In(individualElementDelay * menuElements.Count - individualElementDelay * i, TweenOutElement2, null);
 			}
 			if (i == 2)
 			{
-				Timer.In(0.1f * (float)menuElements.Count - 0.1f * (float)i, TweenOutElement3, null);
+				Timer.In(individualElementDelay * menuElements.Count - individualElementDelay * i, TweenOutElement3, null);
 			}
 			if (i == 3)
 			{
-				Timer.In(0.1f * (float)menuElements.Count - 0.1f * (float)i, TweenOutElement4, null);
+				Timer.In(individualElementDelay * menuElements.Count - individualElementDelay * i, TweenOutElement4, null);
 			}
 			if (i == 4)
 			{
-				Timer.In(0.1f * (float)menuElements.Count - 0.1f * (float)i, TweenOutElement5, null);
+				Timer.In(individualElementDelay * menuElements.Count - individualElementDelay * i, TweenOutElement5, null);
 			}
 		}
 		RotateLeft();

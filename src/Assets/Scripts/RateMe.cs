@@ -73,7 +73,7 @@ public class RateMe : MonoBehaviour
 			if (this.SecondsUntilNextPopUp <= 0)
 			{
 				this.Triggered = true;
-				this.PopUpTime = DateTime.UtcNow.AddSeconds(172800.0);
+				this.PopUpTime = DateTime.UtcNow.AddSeconds(ReshowTime);
 			}
 		}
 	}
@@ -93,7 +93,7 @@ public class RateMe : MonoBehaviour
 	private void Maybe()
 	{
 		this.Triggered = false;
-		this.PopUpTime = DateTime.UtcNow.AddSeconds(172800.0);
+		this.PopUpTime = DateTime.UtcNow.AddSeconds(ReshowTime);
 		this.RateMePopUp.ClosePanelPressed();
 		AnalyticsHelper.Instance.Event("Rating_Pop_Up", new Dictionary<string, object>
 		{

@@ -16,7 +16,7 @@ public class FuseCharacter : MonoBehaviour
             return false;
         }
 
-        if(timer.GameTimer <= 5 && !timer.IsStable())
+        if(timer.GameTimer <= PlayerAnimations.WORRY_ANIM_LENGTH && !timer.IsStable())
         {
             
             if(!DoingGlow)
@@ -81,12 +81,12 @@ public class FuseCharacter : MonoBehaviour
 
     private void OnEnable()
     {
-        CharacterManager m = CharacterManager.Instance;
+        CharacterManager characterManager = CharacterManager.Instance;
         
-        if ( m == null )
+        if ( characterManager == null )
             return;
 
-        _animator.Atlas = m.CurrentCharacter.Atlas;
+        _animator.Atlas = characterManager.CurrentCharacter.Atlas;
         _animator.Animation = AtlasAnimation.GetAnimation( "HappyFront" );
         _renderer.flipX = true;
     }
