@@ -271,14 +271,12 @@ public class AchievementsManager : MonoBehaviour
 
     public string GetDisplayText()
     {
-        string progress = AchievementsList[ActiveAchievementIndex].Action + "\n" + AchievementsList[ActiveAchievementIndex].Progress + "/" + AchievementsList[ActiveAchievementIndex].Target + " " + AchievementsList[ActiveAchievementIndex].Item;
-        return progress;
+        return AchievementsList[ActiveAchievementIndex].Action + "\n" + AchievementsList[ActiveAchievementIndex].Progress + "/" + AchievementsList[ActiveAchievementIndex].Target + " " + AchievementsList[ActiveAchievementIndex].Item;
     }
 
     public string GetCompletedDisplayText()
     {
-        string completed = AchievementsList[ActiveAchievementIndex].CompleteText + "\n" + AchievementsList[ActiveAchievementIndex].Target + "/" + AchievementsList[ActiveAchievementIndex].Target + " " +  AchievementsList[ActiveAchievementIndex].Item;
-        return completed;
+        return AchievementsList[ActiveAchievementIndex].CompleteText + "\n" + AchievementsList[ActiveAchievementIndex].Target + "/" + AchievementsList[ActiveAchievementIndex].Target + " " +  AchievementsList[ActiveAchievementIndex].Item;
     }
 
     public bool GetAchieved()

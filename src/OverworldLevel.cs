@@ -40,8 +40,7 @@ public class OverworldLevel : MonoBehaviour
 	
 	public void Refresh()
 	{
-		int status = UserDetails.playerdetails.levelStars[Level];
-		SetLevel( Level, true, (Level == UserDetails.playerdetails.HighestLevel), status );
+		SetLevel( Level, true, (Level == UserDetails.playerdetails.HighestLevel), UserDetails.playerdetails.levelStars[Level] );
 	}
 	
 	public void SetLevel(int level, bool isUnlocked, bool isCurrent, int starsBitField)
@@ -50,7 +49,7 @@ public class OverworldLevel : MonoBehaviour
 		IsUnlocked = isUnlocked;
 		IsCurrent = isCurrent;
 
-		CharacterManager.Character c = null;
+		CharacterManager.Character character = null;
 		bool isCharacterLocked = false;
 		
 		if (level < GameManager.Instance.Levels.Length)
@@ -62,7 +61,7 @@ public class OverworldLevel : MonoBehaviour
 				//see if we need to attach a character to this level
 				if (levelData.RequiresCharacter)
 				{
-					identifyCharacterStatus(out isCharacterLocked, out c, levelData);
+					identifyCharacterStatus(out isCharacterLocked, out character, levelData);
 				}
 				else
 				{

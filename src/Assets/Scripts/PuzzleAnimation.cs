@@ -18,7 +18,7 @@ public class PuzzleAnimation : MonoBehaviour
 	[SerializeField]
 	private List<int> activepieces = new List<int>(4) { 0, 1, 2, 3 };
 
-	private bool shownAd;
+	private bool movedOffScreen;
 
 	private void Awake()
 	{
@@ -28,12 +28,12 @@ public class PuzzleAnimation : MonoBehaviour
 		}
 		base.transform.localPosition = new Vector3(1f, -1f, 0f);
 		base.enabled = false;
-		this.shownAd = false;
+		this.movedOffScreen = false;
 	}
 
 	private void OnEnable()
 	{
-		this.shownAd = false;
+		this.movedOffScreen = false;
 		for (int i = 0; i < this.PuzzlePieces.Count; i++)
 		{
 			this.PuzzlePieces[i].localPosition = this.StartPositions[i];
@@ -45,12 +45,12 @@ public class PuzzleAnimation : MonoBehaviour
 	{
 		for (int i = 0; i < active.Count; i++)
 		{
-			Go.to(this.PuzzlePieces[active[i]], 0.2f, new GoTweenConfig().localPosition(this.PuzzlePiecesEnd[active[i]].localPosition).setEaseType(GoEaseType.CircInOut).setDelay((float)i * 0.1f)
+			Go.to(this.PuzzlePieces[active[i]], 0.2f, new GoTweenConfig().localPosition(this.PuzzlePiecesEnd[active[i]].localPosition).setEaseType(GoEaseType.CircInOut).setDelay(i * 0.1f)
 				.onComplete(this.EndTween));
 		}
 		if (active.Count >= 8)
 		{
-			Timer.In((float)active.Count * 0.25f, TweenOffScreen, null);
+			Timer.In(active.Count * 0.25f, TweenOffScreen, null);
 		}
 	}
 
@@ -65,9 +65,9 @@ public class PuzzleAnimation : MonoBehaviour
 
 	public void TweenOffScreen()
 	{
-		if (!this.shownAd)
+		if (!this.movedOffScreen)
 		{
-			this.shownAd = true;
+			this.movedOffScreen = true;
 			Go.to(base.transform, 0.3f, new GoTweenConfig().localPosition(new Vector3(20f, -1f, 0f)).setEaseType(GoEaseType.CircInOut));
 			base.enabled = false;
 		}
@@ -76,7 +76,7 @@ public class PuzzleAnimation : MonoBehaviour
 	private void OnDisable()
 	{
 		base.transform.localPosition = new Vector3(1f, -1f, 0f);
-		this.shownAd = false;
+		this.movedOffScreen = false;
 		for (int i = 0; i < this.PuzzlePieces.Count; i++)
 		{
 			this.PuzzlePieces[i].localPosition = this.StartPositions[i];

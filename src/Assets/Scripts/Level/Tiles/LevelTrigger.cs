@@ -37,7 +37,7 @@ public class LevelTrigger : LevelTile
 
     void OnTriggerEnter(Collider collider)
     {
-        if ((bool)collider.GetComponent<Player>())
+        if (collider.GetComponent<Player>())
         {
             Toggle();
         }

@@ -12,22 +12,22 @@ public class CameraSafeAreaAdjustment : MonoBehaviour
 
     private void Adjust()
     {
-        float realRatio = _cam.TargetResolution.x / (float)_cam.TargetResolution.y;
-        float safeRatio = Screen.safeArea.width / (float)Screen.safeArea.height;
+        float realRatio = _cam.TargetResolution.x / _cam.TargetResolution.y;
+        float safeRatio = Screen.safeArea.width / Screen.safeArea.height;
 
         if (safeRatio > realRatio)
         {
-            float x = realRatio / (float)safeRatio;
-            float pos = (1 - x) / 2;
+            float size = realRatio / safeRatio;
+            float margin = (1 - size) / 2;
 
-            _cam.CameraSettings.rect = new Rect(pos, 0, x, 1);
+            _cam.CameraSettings.rect = new Rect(margin, 0, size, 1);
         }
         else
         {
-            float x = safeRatio / (float)realRatio;
-            float pos = (1 - x) / 2;
+            float size = safeRatio / realRatio;
+            float margin = (1 - size) / 2;
 
-            _cam.CameraSettings.rect = new Rect(0, pos, 1, x);
+            _cam.CameraSettings.rect = new Rect(0, margin, 1, size);
         }
     }
 }

@@ -112,26 +112,23 @@ public class ColourCycle : MonoBehaviour {
 
             if (Text != null)
             {
-                Color target = Color.Lerp(Text.color, targetColour, Time.deltaTime * 3.0f);
-                Text.color = target;
+                Text.color = Color.Lerp(Text.color, targetColour, Time.deltaTime * 3.0f);
             }
             if (sprite != null)
             {
-                Color target = Color.Lerp(sprite.color, targetColour, Time.deltaTime * 3.0f);
-                sprite.color = target;
+                sprite.color = Color.Lerp(sprite.color, targetColour, Time.deltaTime * 3.0f);
             }
             if (slicedsprite != null)
             {
-                Color target = Color.Lerp(slicedsprite.color, targetColour, Time.deltaTime * 3.0f);
-                slicedsprite.color = target;
+                slicedsprite.color = Color.Lerp(slicedsprite.color, targetColour, Time.deltaTime * 3.0f);
             }
         }
 
 	}
 
-    public void ResetCycleForTime(float thistime)
+    public void ResetCycleForTime(float duration)
     {
-        CycleTime = thistime;
+        CycleTime = duration;
     }
 
     public void SetColourManually(Color colour)
