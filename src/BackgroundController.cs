@@ -43,8 +43,8 @@ public class BackgroundController : MonoBehaviour
 
         var themeOffset = _backgrounds[currentIndex].localPosition;
         themeOffset.y = 0;
-        var parent = transform.parent.position;
-        var targetPosition = -parent - themeOffset + _centreNudge;
+        var parentPosition = transform.parent.position;
+        var targetPosition = -parentPosition - themeOffset + _centreNudge;
 
         StartCoroutine(DelayedSetTarget(targetPosition));
     }
@@ -106,8 +106,8 @@ public class BackgroundController : MonoBehaviour
 
         var themeOffset = _backgrounds[index].localPosition;
         themeOffset.y = 0;
-        var parent = transform.parent.position;
-        _targetPosition = -parent - themeOffset + _centreNudge;
+        var parentPosition = transform.parent.position;
+        _targetPosition = -parentPosition - themeOffset + _centreNudge;
         transform.localPosition = _targetPosition;
     }
     #endregion

@@ -18,13 +18,13 @@ public class TutorialSeeker : ITutorial
     [SerializeField]
     TutorialWanderer.RouteItem[] seekerRoute;
 
-    Vector3 seeker1Start;
+    Vector3 seekerStart;
     Vector3 playerStart;
     AtlasAnimator playerAnimator;
 
     protected override void Awake()
     {
-        seeker1Start = seeker.position;
+        seekerStart = seeker.position;
         playerStart = player.position;
         playerAnimator = player.GetComponentInChildren<AtlasAnimator>();
 
@@ -33,7 +33,7 @@ public class TutorialSeeker : ITutorial
 
     protected override void ResetTutorial()
     {
-        seeker.position = seeker1Start;
+        seeker.position = seekerStart;
         player.position = playerStart;
         player.localScale = Vector3.one;
 

@@ -65,12 +65,12 @@ public class TutorialWanderer : ITutorial {
         }
 	}
 
-    public static IEnumerator MoveTransformToPosition(Transform wanderer, Vector3 targ, float speed)
+    public static IEnumerator MoveTransformToPosition(Transform mover, Vector3 targ, float speed)
     {
         while (true)
         {
-            wanderer.position = Vector3.MoveTowards(wanderer.position, targ, speed * Time.deltaTime);
-            float dst = Vector3.Distance(wanderer.position, targ);
+            mover.position = Vector3.MoveTowards(mover.position, targ, speed * Time.deltaTime);
+            float dst = Vector3.Distance(mover.position, targ);
             if (dst < 0.1f)
             {
                 break;

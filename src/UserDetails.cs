@@ -456,20 +456,20 @@ public class UserDetails : MonoBehaviour
 	
 	public static int GetLevelScore(int level)
 	{
-		var array = playerdetails.levelScores;
-		if (level >= 0 && level < array.Length)
+		var levelScores = playerdetails.levelScores;
+		if (level >= 0 && level < levelScores.Length)
 		{
-			return array[level];
+			return levelScores[level];
 		}
 		return 0;
 	}
 	
 	public static void SetLevelScore(int level, int score)
 	{
-		var array = playerdetails.levelScores;
-		if (level >= 0 && level < array.Length)
+		var levelScores = playerdetails.levelScores;
+		if (level >= 0 && level < levelScores.Length)
 		{
-			array[level] = Mathf.Max(0, array[level], score);
+			levelScores[level] = Mathf.Max(0, levelScores[level], score);
 		}
 	}
 

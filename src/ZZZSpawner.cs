@@ -12,7 +12,7 @@ public class ZZZSpawner : MonoBehaviour
 	public void ActivateSpawner()
 	{
 		
-		if (!Spawn)
+		if (!spawning)
 		{
 			StopAllCoroutines();
 			StartCoroutine(SpawnZ());
@@ -22,13 +22,13 @@ public class ZZZSpawner : MonoBehaviour
 
 	public void DeActivateSpawner()
 	{
-		Spawn = false;
+		spawning = false;
 	}
 
     public IEnumerator SpawnZ()
     {        
-		Spawn = true;    	
-        while (Spawn)
+		spawning = true;    	
+        while (spawning)
         {
             yield return new WaitForSecondsRealtime(2.75f);
 			Instantiate(ZObject, transform.position, Quaternion.identity);
@@ -40,5 +40,5 @@ public class ZZZSpawner : MonoBehaviour
 
     public GameObject ZObject;
 
-	private bool Spawn = true;
+	private bool spawning = true;
 }

@@ -5,10 +5,10 @@ public class BackButtonHandler : MonoBehaviour, IBackButtonHandler
 {
     public bool OnBackButton()
     {
-        var dfguiItem = GetComponent<tk2dUIItem>();
-        if (dfguiItem && dfguiItem.isActiveAndEnabled)
+        var uiItem = GetComponent<tk2dUIItem>();
+        if (uiItem && uiItem.isActiveAndEnabled)
         {
-            dfguiItem.SimulateClick();
+            uiItem.SimulateClick();
             return true;
         }
         var button = GetComponent<Button>();

@@ -62,10 +62,10 @@ public class CalendarRewardDay : MonoBehaviour
                 animator.Animation = AtlasAnimation.GetAnimation("FrontMove");
             }
 
-            var name = _value.GetComponent<tk2dTextMesh>();
-            if (name)
+            var nameText = _value.GetComponent<tk2dTextMesh>();
+            if (nameText)
             {
-                name.text = character.Name;
+                nameText.text = character.Name;
             }
         }
 
@@ -74,12 +74,12 @@ public class CalendarRewardDay : MonoBehaviour
     }
     public void SetState(eState state)
     {
-        var animator = _background.GetComponent<ColourCycle>();
+        var colourCycle = _background.GetComponent<ColourCycle>();
 
-        if (animator)
+        if (colourCycle)
         {
-            animator.enabled = false;
-            _background.color = animator.ColourstoCycle[0];
+            colourCycle.enabled = false;
+            _background.color = colourCycle.ColourstoCycle[0];
         }
 
         switch (state)
@@ -96,10 +96,10 @@ public class CalendarRewardDay : MonoBehaviour
                 _tick.SetActive(false);
                 _button.enabled = true;
 
-                if (animator)
+                if (colourCycle)
                 {
-                    animator.enabled = true;
-                    _background.color = animator.ColourstoCycle[0];
+                    colourCycle.enabled = true;
+                    _background.color = colourCycle.ColourstoCycle[0];
                 }
                 break;
 

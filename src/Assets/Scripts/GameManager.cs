@@ -155,14 +155,14 @@ public class GameManager : MonoBehaviour
             }
             else
             {
-                int arbitraryIncrement = arcadeLevels.Length - arcadeLevelWrap;
-                int indexToUse = arcadeLevelWrap + (levelID - arcadeLevelWrap) % arbitraryIncrement;
+                int loopedLevelCount = arcadeLevels.Length - arcadeLevelWrap;
+                int indexToUse = arcadeLevelWrap + (levelID - arcadeLevelWrap) % loopedLevelCount;
 
                 groupID = indexToUse / 5 * 5;
                 localLevel = indexToUse % 5;
             }
-            int rightID = groupID + arcadeLevelOrder[localLevel];
-            levelController.Spawn(arcadeLevels[rightID % arcadeLevels.Length], levelID % 6);
+            int arcadeLevelIndex = groupID + arcadeLevelOrder[localLevel];
+            levelController.Spawn(arcadeLevels[arcadeLevelIndex % arcadeLevels.Length], levelID % 6);
             AnalyticsHelper.Instance.Event("Started_Arcade_Level", new Dictionary<string, object> { { "Arcade Level", UserDetails.ArcadeLevel } });
         }
 		else
@@ -824,7 +824,7 @@ public class GameManager : MonoBehaviour
 				UserDetails.playerdetails.bonusLevelTimes[CurrentLevel] = DateTime.UtcNow.AddSeconds(60 * 60 * 24);
 			}
 		}
-		if (((float)Screen.height / (float)Screen.width) < 1.34f)
+		if (((float)Screen.height / Screen.width) < 1.34f)
 		{
 			transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
 		}

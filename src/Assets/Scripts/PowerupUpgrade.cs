@@ -4,13 +4,13 @@ public class PowerupUpgrade : MonoBehaviour
 {
 	public void Show()
 	{
-		PopUpPanel component = GetComponent<PopUpPanel>();
-		component.OpenPanelPressed();
+		PopUpPanel panel = GetComponent<PopUpPanel>();
+		panel.OpenPanelPressed();
 	}
 
 	public void Hide()
 	{
-		PopUpPanel component = GetComponent<PopUpPanel>();
-		component.ClosePanelPressed();
+		PopUpPanel panel = GetComponent<PopUpPanel>();
+		panel.ClosePanelPressed();
 	}
 }

@@ -35,13 +35,13 @@ public class PowerupUpgradeWidget : MonoBehaviour
 		}
 		int currency = UserDetails.playerdetails.Currency;
 		int levelPrice = PowerupUpgradeWidget.GetLevelPrice(powerupLevel);
-		bool flag = levelPrice <= currency;
-		bool flag2 = powerupLevel >= 5;
-		if (!flag && UserDetails.AudioOn)
+		bool canAfford = levelPrice <= currency;
+		bool isMaxLevel = powerupLevel >= 5;
+		if (!canAfford && UserDetails.AudioOn)
 		{
 			MusicManager.Instance.PlayUISound(MusicManager.eUISound.Negative);
 		}
-		else if (flag2 || !flag)
+		else if (isMaxLevel || !canAfford)
 		{
 			MusicManager.Instance.PlayUISound(MusicManager.eUISound.Negative);
 		}
@@ -77,15 +77,15 @@ public class PowerupUpgradeWidget : MonoBehaviour
 		int powerupLevel = Powerup.GetPowerupLevel(this._powerupType);
 		int currency = UserDetails.playerdetails.Currency;
 		int levelPrice = PowerupUpgradeWidget.GetLevelPrice(powerupLevel);
-		bool flag = levelPrice <= currency;
-		bool flag2 = powerupLevel >= 5;
+		bool canAfford = levelPrice <= currency;
+		bool isMaxLevel = powerupLevel >= 5;
 		for (int i = 0; i < this._levels.Length; i++)
 		{
 			this._levels[i].color = ((i >= powerupLevel) ? new Color(0f, 0f, 0f, 0.5f) : Color.white);
 		}
-		this._price.text = ((!flag2) ? levelPrice.ToString() : "MAX");
-		this._upgradeButton.enabled = !flag2;
-		this._upgradeButton.GetComponent<tk2dBaseSprite>().color = ((!flag2) ? new Color32(byte.MaxValue, 87, 31, byte.MaxValue) : new Color32(160, 160, 160, byte.MaxValue));
+		this._price.text = ((!isMaxLevel) ? levelPrice.ToString() : "MAX");
+		this._upgradeButton.enabled = !isMaxLevel;
+		this._upgradeButton.GetComponent<tk2dBaseSprite>().color = ((!isMaxLevel) ? new Color32(byte.MaxValue, 87, 31, byte.MaxValue) : new Color32(160, 160, 160, byte.MaxValue));
 	}
 
 	private void OnEnable()

@@ -43,38 +43,38 @@ public class PulseScale : MonoBehaviour
 
 	private void TweenUp(AbstractGoTween tween)
 	{
-		Vector3 vector = this.MinimumScale;
+		Vector3 targetScale = this.MinimumScale;
 		if (this.pulseX)
 		{
-			vector.x = this.startScale.x + this.scaleScale;
+			targetScale.x = this.startScale.x + this.scaleScale;
 		}
 		if (this.pulseY)
 		{
-			vector.y = this.startScale.y + this.scaleScale;
+			targetScale.y = this.startScale.y + this.scaleScale;
 		}
 		if (this.pulseZ)
 		{
-			vector.z = this.startScale.z + this.scaleScale;
+			targetScale.z = this.startScale.z + this.scaleScale;
 		}
-		Go.to(base.transform, this.pulseTime, new GoTweenConfig().scale(vector).setEaseType(GoEaseType.SineInOut).onComplete(this.TweenDown));
+		Go.to(base.transform, this.pulseTime, new GoTweenConfig().scale(targetScale).setEaseType(GoEaseType.SineInOut).onComplete(this.TweenDown));
 	}
 
 	private void TweenDown(AbstractGoTween tween)
 	{
-		Vector3 vector = this.MinimumScale;
+		Vector3 targetScale = this.MinimumScale;
 		if (this.pulseX)
 		{
-			vector.x = this.startScale.x - this.scaleScale;
+			targetScale.x = this.startScale.x - this.scaleScale;
 		}
 		if (this.pulseY)
 		{
-			vector.y = this.startScale.y - this.scaleScale;
+			targetScale.y = this.startScale.y - this.scaleScale;
 		}
 		if (this.pulseZ)
 		{
-			vector.z = this.startScale.z - this.scaleScale;
+			targetScale.z = this.startScale.z - this.scaleScale;
 		}
-		Go.to(base.transform, this.pulseTime, new GoTweenConfig().scale(vector).setEaseType(GoEaseType.SineInOut).onComplete(this.TweenUp));
+		Go.to(base.transform, this.pulseTime, new GoTweenConfig().scale(targetScale).setEaseType(GoEaseType.SineInOut).onComplete(this.TweenUp));
 	}
 
 	public void PauseScale()

@@ -22,10 +22,10 @@ public class DailyReward : MonoBehaviour, IBackButtonHandler
 		PlayButton.SetActive(false);
 		Go.killAllTweensWithTarget(RewardText.transform);
 		RewardText.text = string.Empty;
-		Vector3 temp = RewardText.transform.localPosition;
-		temp.x = 0f;
-		temp.y = -4f;
-		RewardText.transform.localPosition = temp;
+		Vector3 textPosition = RewardText.transform.localPosition;
+		textPosition.x = 0f;
+		textPosition.y = -4f;
+		RewardText.transform.localPosition = textPosition;
 		RewardText.transform.localScale = Vector3.one;
 	}
 
@@ -53,17 +53,17 @@ public class DailyReward : MonoBehaviour, IBackButtonHandler
 		var coinParticles = Instantiate(CoinParticle, transform.position - new Vector3(0, 4f, 0), Quaternion.Euler(new Vector3(270f,0f,0f)));
         var coinParticles2 = Instantiate(CoinParticle2, transform.position - new Vector3(0, 4f, 0), Quaternion.Euler(new Vector3(270f, 0f, 0f)));
 		yield return new WaitForSecondsRealtime (0.75f);
-		int randomint = UnityEngine.Random.Range(0, 11);
+		int roll = UnityEngine.Random.Range(0, 11);
 		int count = 0;
-		if (randomint <= 4)
+		if (roll <= 4)
 		{
 			count = 25 ;
 		}
-		else if (randomint <= 7)
+		else if (roll <= 7)
 		{
 			count = 50 ;
 		}
-		else if (randomint <= 9)
+		else if (roll <= 9)
 		{
 			count = 75 ;
 		}
@@ -72,9 +72,9 @@ public class DailyReward : MonoBehaviour, IBackButtonHandler
 			count = 100 ;
 		}
 		RewardText.text = string.Format("+{0} Coins!", count );
-		Vector3 temp = RewardText.transform.localPosition;
-		temp.y = 1f;
-		Go.to(RewardText.transform, 3f, new GoTweenConfig().localPosition(temp).setEaseType(GoEaseType.QuadInOut));
+		Vector3 targetPosition = RewardText.transform.localPosition;
+		targetPosition.y = 1f;
+		Go.to(RewardText.transform, 3f, new GoTweenConfig().localPosition(targetPosition).setEaseType(GoEaseType.QuadInOut));
 		yield return new WaitForSecondsRealtime (0.375f);
 		ScorePulse.DoPulseEffect();
         coinParticleAttractor.Attract(coinParticles);

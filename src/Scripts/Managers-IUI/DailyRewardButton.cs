@@ -25,10 +25,10 @@ public class DailyRewardButton : MonoBehaviour
 	void Update () 
 	{
 		var nextRefillTime = UserDetails.playerdetails.energyRefillTime; 
-		var refillTimeInFuture = System.DateTime.UtcNow;
+		var now = System.DateTime.UtcNow;
 
 
-		if (nextRefillTime < refillTimeInFuture)
+		if (nextRefillTime < now)
 		{
 			TimerText.text = "CLAIM!";
 			BombIcon.Play();
@@ -52,36 +52,36 @@ public class DailyRewardButton : MonoBehaviour
 			BombIcon.Stop();
 			BombIcon.Sprite.SetSprite("DailyReward");
 			isAvailable = false;
-			var timespan = nextRefillTime - refillTimeInFuture ;
+			var timeLeft = nextRefillTime - now ;
 			
-			TimerText.text = string.Format("{0:00}:{1:00}:{2:00}",timespan.Hours,timespan.Minutes,timespan.Seconds);
+			TimerText.text = string.Format("{0:00}:{1:00}:{2:00}",timeLeft.Hours,timeLeft.Minutes,timeLeft.Seconds);
 			
 
-			float multiplier = (float)timespan.TotalSeconds/14400;
+			float fractionLeft = (float)timeLeft.TotalSeconds/14400;
 
-			if (multiplier > 0.8f)
+			if (fractionLeft > 0.8f)
 			{
 				Flame[0].enabled = true;
 			}
-			else if (multiplier > 0.6f)
+			else if (fractionLeft > 0.6f)
 			{
 				Fuse[0].enabled = false;
 				Flame[1].enabled = true;
 			}
-			else if (multiplier > 0.4f)
+			else if (fractionLeft > 0.4f)
 			{
 				Fuse[0].enabled = false;
 				Fuse[1].enabled = false;
 				Flame[2].enabled = true;
 			}
-			else if (multiplier > 0.2f)
+			else if (fractionLeft > 0.2f)
 			{
 				Fuse[0].enabled = false;
 				Fuse[1].enabled = false;
 				Fuse[2].enabled = false;
 				Flame[3].enabled = true;
 			}
-			else if (multiplier > 0f)
+			else if (fractionLeft > 0f)
 			{
 				Fuse[0].enabled = false;
 				Fuse[1].enabled = false;

@@ -94,28 +94,28 @@ public class DeathOverlay : MonoBehaviour
 	{
 		NumberofAdsToShow = 3;
 		ClaimButton.SetActive(false);
-		var tempvec3 = AchievementPanel.transform.position;
-		tempvec3.x = 30f;
-		Go.to(AchievementPanel.transform, 0.4f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+		var position = AchievementPanel.transform.position;
+		position.x = 30f;
+		Go.to(AchievementPanel.transform, 0.4f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		if(IAPPanel.transform.position.x > -25f)
 		{
-			tempvec3 = IAPPanel.transform.position;
-			tempvec3.x = 30f;
-			Go.to(IAPPanel.transform, 0.5f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+			position = IAPPanel.transform.position;
+			position.x = 30f;
+			Go.to(IAPPanel.transform, 0.5f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		}
 		if(EarnCoins.transform.position.x > -25f)
 		{
-			tempvec3 = EarnCoins.transform.position;
-			tempvec3.x = 30f;
-			Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+			position = EarnCoins.transform.position;
+			position.x = 30f;
+			Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		}
 	}
 
 	public void ShowAdvert() 
 	{
-	    var tempvec3 = EarnCoins.transform.position;
-		tempvec3.x = 30f;
-		Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+	    var position = EarnCoins.transform.position;
+		position.x = 30f;
+		Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 	    AdsHelper.ShowVideo(AdsHelper.ePlacement.Default);
 	}
 
@@ -135,12 +135,12 @@ public class DeathOverlay : MonoBehaviour
 		if (NumberofAdsToShow > 0 && AdsHelper.IsAvailable(AdsHelper.ePlacement.Default))
 		{
 			NumberofAdsToShow--;
-			var tempvec3 = EarnCoins.transform.position;
-			tempvec3.x = -30f;
-			EarnCoins.transform.position = tempvec3;
-			tempvec3 = EarnCoins.transform.position;
-			tempvec3.x = 0f;
-			Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+			var position = EarnCoins.transform.position;
+			position.x = -30f;
+			EarnCoins.transform.position = position;
+			position = EarnCoins.transform.position;
+			position.x = 0f;
+			Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		}
 	}
 
@@ -187,11 +187,11 @@ public class DeathOverlay : MonoBehaviour
 									UserDetails.Instance.AddCoins (removeamount, false);
 									coins-=removeamount;
 
-									string temp=coins.ToString();
-									RewardText.text = temp;
-									RewardText2.text = temp;
+									string coinsText=coins.ToString();
+									RewardText.text = coinsText;
+									RewardText2.text = coinsText;
 
-									if (temp.Length >= 4)
+									if (coinsText.Length >= 4)
 									{
 										RewardText.text = "9999";
 										RewardText2.text = "9999";
@@ -209,9 +209,9 @@ public class DeathOverlay : MonoBehaviour
 
 			AchievementsManager.Instance.NextAchievement ();
 
-			var tempvec3 = AchievementPanel.transform.position;
-			tempvec3.x = 30f;
-			Go.to(AchievementPanel.transform, 0.4f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+			var position = AchievementPanel.transform.position;
+			position.x = 30f;
+			Go.to(AchievementPanel.transform, 0.4f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 
 			Timer.In(0.3f, NewAchievement);
 		yield return null;
@@ -245,12 +245,12 @@ public class DeathOverlay : MonoBehaviour
 	{
 		AchievementProcessing ();
 
-		var tempvec3 = AchievementPanel.transform.position;
-		tempvec3.x = -30f;
-		AchievementPanel.transform.position = tempvec3;
-		tempvec3 = AchievementPanel.transform.position;
-		tempvec3.x = 0f;
-		Go.to(AchievementPanel.transform, 0.4f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+		var position = AchievementPanel.transform.position;
+		position.x = -30f;
+		AchievementPanel.transform.position = position;
+		position = AchievementPanel.transform.position;
+		position.x = 0f;
+		Go.to(AchievementPanel.transform, 0.4f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 	}
 
 	private void AchievementProcessing()

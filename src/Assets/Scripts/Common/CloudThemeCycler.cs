@@ -23,7 +23,7 @@ public class CloudThemeCycler : MonoBehaviour
         Bit.OnBitCollected -= OnBitCollected;
     }
 
-    private void OnBitCollected(Bit b)
+    private void OnBitCollected(Bit bit)
     {
         _time = 0.5f;
         _flashChangeTime = 0;

@@ -419,11 +419,11 @@ public class Pathfinding
         }
 
         int position = player.LevelPosition;
-        bool state = grid[position];
+        bool wasWalkable = grid[position];
 
         grid[position] = false;
         int[] path = PathToPosition(fromPosition, toPosition);
-        grid[position] = state;
+        grid[position] = wasWalkable;
 
         return path;
     }

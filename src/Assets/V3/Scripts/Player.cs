@@ -258,23 +258,23 @@ public class Player : MonoBehaviour, ILevelPosition
 
             Vector3 sourcePos = transform.localPosition;
             Vector3 levelPos = level.GetLevelPosition(path[pathIndex]);
-            float pdis = Mathf.Max(0.001f, Vector3.Distance(sourcePos, levelPos));
+            float distanceToNode = Mathf.Max(0.001f, Vector3.Distance(sourcePos, levelPos));
 
             //Speed Up
             if (powerupType == Powerup.ePowerupType.Speed)
                 speed += this.movementSpeed * 0.5f * Time.deltaTime;
 
             //Continue to next node if overflowing speed underflows
-            while (pdis <= speed)
+            while (distanceToNode <= speed)
             {
-                speed -= pdis;
+                speed -= distanceToNode;
                 sourcePos = levelPos;
 
                 this.pathIndex++;
                 if (this.pathIndex < this.path.Length)
                 {
                     levelPos = level.GetLevelPosition(path[pathIndex]);
-                    pdis = Vector3.Distance(sourcePos, levelPos);
+                    distanceToNode = Vector3.Distance(sourcePos, levelPos);
 
                     this.movingDirection = Pathfinding.Instance.Direction(this.LevelPosition, this.path[pathIndex]);
                 }
@@ -286,7 +286,7 @@ public class Player : MonoBehaviour, ILevelPosition
             }
 
             //No more nodes left to process --> lerp between sourcePos and path end
-            transform.localPosition = Vector3.Lerp(sourcePos, levelPos, speed / pdis);
+            transform.localPosition = Vector3.Lerp(sourcePos, levelPos, speed / distanceToNode);
         }
 
         int pos = level.GetPosition(transform.localPosition);

@@ -60,19 +60,19 @@ public class PlayerFuse : MonoBehaviour
         OnDisable();
         this.levelTimer = FindObjectOfType<LevelTimer>();
 
-        Vector3 v = Vector3.forward;
+        Vector3 direction = Vector3.forward;
 
         this.segments = new Transform[this.fuseSegments+1];
         for (int i = 0; i < this.fuseSegments; i++)
         {
             Transform t = Instantiate(this.fuseSegmentPrefab, null, true);
-            t.position = transform.position + this.segmentOffset + (v * PlayerFuse.initialDistance * i);
+            t.position = transform.position + this.segmentOffset + (direction * PlayerFuse.initialDistance * i);
             this.segments[i] = t;
         }
 
-        Transform tFuse = Instantiate(this.fuseFlamePrefab, null, true);
-        tFuse.position = transform.position + this.segmentOffset + this.flameOffset + (Vector3.forward * PlayerFuse.initialDistance * this.fuseSegments);
-        this.segments[this.fuseSegments] = tFuse;
+        Transform flame = Instantiate(this.fuseFlamePrefab, null, true);
+        flame.position = transform.position + this.segmentOffset + this.flameOffset + (Vector3.forward * PlayerFuse.initialDistance * this.fuseSegments);
+        this.segments[this.fuseSegments] = flame;
     }
 
     void LateUpdate()

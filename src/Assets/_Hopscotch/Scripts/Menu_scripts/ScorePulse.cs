@@ -5,7 +5,7 @@ public class ScorePulse : MonoBehaviour
     public Transform ScoreToScale;
     public Vector3 ScaleToSize = new Vector3(2, 2, 2);
     public float Speed = .05f;
-    private Vector3 Scale;
+    private Vector3 originalScale;
     bool Pulsing;
     public bool AutoPulse;
     public ColourCycle colourCycle;
@@ -13,7 +13,7 @@ public class ScorePulse : MonoBehaviour
 
 	private void OnEnable ()
 	{
-        Scale = ScoreToScale.localScale;
+        originalScale = ScoreToScale.localScale;
         if (AutoPulse)
         {
             ScaleUp();
@@ -29,9 +29,9 @@ public class ScorePulse : MonoBehaviour
         }
     }
 
-    public void PulseScale(bool PauseScale = false)
+    public void PulseScale(bool withPause = false)
     {
-        if (!PauseScale)
+        if (!withPause)
         {
             ScaleUp();
             return;
@@ -55,8 +55,8 @@ public class ScorePulse : MonoBehaviour
 
     public void ScaleDown(AbstractGoTween tween)
     {
-        Go.to(ScoreToScale, Speed, AutoPulse? new GoTweenConfig().scale(Scale).setEaseType(GoEaseType.ExpoOut).onComplete(RepeatedScaleUp) :
-            new GoTweenConfig().scale(Scale).setEaseType(GoEaseType.ExpoOut));
+        Go.to(ScoreToScale, Speed, AutoPulse? new GoTweenConfig().scale(originalScale).setEaseType(GoEaseType.ExpoOut).onComplete(RepeatedScaleUp) :
+            new GoTweenConfig().scale(originalScale).setEaseType(GoEaseType.ExpoOut));
     }
 
     public void RepeatedScaleUp(AbstractGoTween tween)
@@ -85,7 +85,7 @@ public class ScorePulse : MonoBehaviour
     }
     public void PulseIn()
     {
-        Go.to(ScoreToScale, Speed, new GoTweenConfig().scale(Scale).setEaseType(GoEaseType.ExpoOut));
+        Go.to(ScoreToScale, Speed, new GoTweenConfig().scale(originalScale).setEaseType(GoEaseType.ExpoOut));
         if (colourCycle)
         {
             colourCycle.enabled = false;
@@ -95,12 +95,12 @@ public class ScorePulse : MonoBehaviour
     public void ResetScale()
     {
         Go.killAllTweensWithTarget(ScoreToScale);
-        ScoreToScale.localScale = Scale;
+        ScoreToScale.localScale = originalScale;
     }
     private void OnDisable()
     {
         Pulsing = false;
         Go.killAllTweensWithTarget(ScoreToScale);
-        ScoreToScale.localScale = Scale;
+        ScoreToScale.localScale = originalScale;
     }
 }

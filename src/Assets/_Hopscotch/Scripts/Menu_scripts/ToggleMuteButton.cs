@@ -43,9 +43,9 @@ public class ToggleMuteButton : MonoBehaviour {
                 {
                     R.enabled = true;
                 }
-                foreach (Collider R in Colliders)
+                foreach (Collider C in Colliders)
                 {
-                    R.enabled = true;
+                    C.enabled = true;
                 }
             }
             else
@@ -54,9 +54,9 @@ public class ToggleMuteButton : MonoBehaviour {
                 {
                     R.enabled = false;
                 }
-                foreach (Collider R in Colliders)
+                foreach (Collider C in Colliders)
                 {
-                    R.enabled = false;
+                    C.enabled = false;
                 }
             }
 

@@ -127,7 +127,7 @@ public class AdsHelper : MonoSingleton<AdsHelper>
         OnRewardVideoComplete(false);
     }
 
-    private void RewardedVideoAdRewardedEvent(IronSourcePlacement ssp)
+    private void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         OnRewardVideoComplete(true);
     }

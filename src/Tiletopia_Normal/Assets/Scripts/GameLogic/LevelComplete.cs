@@ -65,7 +65,7 @@ public class LevelComplete : MonoBehaviour
     private bool AlreadyShown;
     //END BO-526
 
-    private bool NextLevelLockedByStars;
+    private bool NextLevelLockedByCharacter;
 
     /// <summary>
     /// called along with event
@@ -203,9 +203,9 @@ public class LevelComplete : MonoBehaviour
         completeButtons.SetActive( true );
         failedButtons.SetActive( false );
 
-        nextButton.GetComponent<Collider>().enabled               = !NextLevelLockedByStars;
-        nextButton.GetComponent<ColourCycle>().enabled            = !NextLevelLockedByStars;
-        nextButton.GetComponent<tk2dSlicedSprite>().color         = NextLevelLockedByStars ? k_buttonColorDisabled : k_buttonColorEnabled;
+        nextButton.GetComponent<Collider>().enabled               = !NextLevelLockedByCharacter;
+        nextButton.GetComponent<ColourCycle>().enabled            = !NextLevelLockedByCharacter;
+        nextButton.GetComponent<tk2dSlicedSprite>().color         = NextLevelLockedByCharacter ? k_buttonColorDisabled : k_buttonColorEnabled;
     }
     public void ActivateBonusButtons()
     {
@@ -390,8 +390,8 @@ public class LevelComplete : MonoBehaviour
 
                 for ( int i = 0; i < 3; i++ )
                 {
-                    var starStatus = 1 << i;
-                    if ((starStatus & UserDetails.playerdetails.levelStars[sessionStats.level]) == starStatus)
+                    var starMask = 1 << i;
+                    if ((starMask & UserDetails.playerdetails.levelStars[sessionStats.level]) == starMask)
                     {
                         stars[ i ].SetActive( true );
                     }
@@ -441,22 +441,22 @@ public class LevelComplete : MonoBehaviour
                     {
                         objectives[ i ].SetSprite( stars[ i ].activeSelf ? "Tick_Icon" : "Cross_Icon" );
 
-                        var starStatus = 1 << i;
+                        var starMask = 1 << i;
                         if ( stars[ i ].activeSelf )
                         {
-                            UserDetails.playerdetails.levelStars[ sessionStats.level ] |= starStatus;
+                            UserDetails.playerdetails.levelStars[ sessionStats.level ] |= starMask;
                         }
                     }
 
                     UserDetails.SetLevelScore( sessionStats.level, sessionStats.score );  //update the database level score
                     int level = sessionStats.level;
 
-                    NextLevelLockedByStars = false;
+                    NextLevelLockedByCharacter = false;
                     if ( GameManager.Instance.Levels.Length > level + 1 )
                     {
                         Level nextLevel = GameManager.Instance.Levels[level +1];
                         string currentCharacter = CharacterManager.Instance.CurrentCharacter.CharacterID;
-                        NextLevelLockedByStars = (nextLevel.RequiresCharacter && currentCharacter != nextLevel.CharacterID);
+                        NextLevelLockedByCharacter = (nextLevel.RequiresCharacter && currentCharacter != nextLevel.CharacterID);
                     }
 
                     completeText.text  = "PASSED";
@@ -510,13 +510,13 @@ public class LevelComplete : MonoBehaviour
         }
     }
 
-    private void TweenStar( Transform transform )
+    private void TweenStar( Transform star )
     {
-        var up        = new GoTween( transform, 0.4f, new GoTweenConfig().scale( 2f, false ) );
-        var tweenDown = new GoTween( transform, 0.3f, new GoTweenConfig().scale( 1f, false ) );
+        var tweenUp   = new GoTween( star, 0.4f, new GoTweenConfig().scale( 2f, false ) );
+        var tweenDown = new GoTween( star, 0.3f, new GoTweenConfig().scale( 1f, false ) );
 
         var popchain = new GoTweenChain();
-        popchain.append( up ).appendDelay( 0.4f ).append( tweenDown );
+        popchain.append( tweenUp ).appendDelay( 0.4f ).append( tweenDown );
         popchain.play();
     }
 
@@ -662,10 +662,10 @@ public class LevelComplete : MonoBehaviour
 
     private IEnumerator GiveReward()
     {
-        //step1 -delay so that the advert is actually dismissed on screen
+        //delay so that the advert is actually dismissed on screen
         yield return new WaitUntil(() => !AdsHelper.IsAdShown);
 
-        //step 2 = hide Headers
+        //hide Headers
         DoubleCoinsButton.SetActive( false );
         ClaimedButton.SetActive( true );
         StartCoroutine( ClaimRewardAnimation() );

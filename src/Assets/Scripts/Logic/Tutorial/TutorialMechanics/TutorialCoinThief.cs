@@ -21,9 +21,9 @@ public class TutorialCoinThief : ITutorial
         thief.localPosition = spawnPoint;
         thief.localScale = Vector3.one;
 
-        foreach (GameObject gameObject in coins)
+        foreach (GameObject coin in coins)
         {
-            gameObject.gameObject.SetActive(true);
+            coin.gameObject.SetActive(true);
         }
     }
 

@@ -5,31 +5,31 @@ public class GatchaButton : MonoBehaviour
 {
     [SerializeField] tk2dTextMesh _timer;
 
-    tk2dSpriteAnimator sprite;
+    tk2dSpriteAnimator spriteAnimator;
 
     void RefreshGatchaButton()
     {
         if (UserDetails.playerdetails == null)
             return;
 
-        if (sprite == null)
+        if (spriteAnimator == null)
             return;
 
         bool playAnimation = UserDetails.playerdetails.freeGatchaTime <= DateTime.UtcNow || UserDetails.playerdetails.FreeGatchaRolls > 0;
 
         if (UserDetails.playerdetails.Currency > 300 || playAnimation)
         {
-            sprite.Play("Flashing");
+            spriteAnimator.Play("Flashing");
             return;
         }
 
-        sprite.Play("Nothing");
+        spriteAnimator.Play("Nothing");
 
     }
 
     private void Awake()
     {
-        sprite = GetComponent<tk2dSpriteAnimator>();
+        spriteAnimator = GetComponent<tk2dSpriteAnimator>();
         MenuManager.OnCoinsBought += RefreshGatchaButton;
     }
 
@@ -46,17 +46,17 @@ public class GatchaButton : MonoBehaviour
     private void Update()
     {
 
-        DateTime utc = UserDetails.playerdetails.freeGatchaTime;
+        DateTime freeGatchaTime = UserDetails.playerdetails.freeGatchaTime;
         DateTime now = DateTime.UtcNow;
 
-        bool canPerformFreeGatcha = utc <= now || UserDetails.playerdetails.FreeGatchaRolls > 0;
+        bool canPerformFreeGatcha = freeGatchaTime <= now || UserDetails.playerdetails.FreeGatchaRolls > 0;
 
         _timer.gameObject.SetActive(!canPerformFreeGatcha);
 
         if (!canPerformFreeGatcha)
         {
-            TimeSpan ts = utc - now;
-            _timer.text = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            TimeSpan timeLeft = freeGatchaTime - now;
+            _timer.text = String.Format("{0:00}:{1:00}:{2:00}", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
         }
     }
 }
