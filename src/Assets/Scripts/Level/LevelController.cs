@@ -143,9 +143,9 @@ public class LevelController : MonoBehaviour
 		SpawnLevel(level, theme, false);
 	}
 
-	public void SpawnBonus(Level level, int index)
+	public void SpawnBonus(Level level, int theme)
 	{
-		SpawnLevel(level, index, false);
+		SpawnLevel(level, theme, false);
 	}
 
 	/// <summary>
@@ -966,7 +966,7 @@ public class LevelController : MonoBehaviour
 
 	/// <summary>
 	/// Local position of a tile (tile index -> position): row y runs north to south along -x,
-	/// column x west to east along -z (Pathfinding.DirectorVector), the level centred on the origin.
+	/// column x west to east along -z (Pathfinding.DirectionVector), the level centred on the origin.
 	/// </summary>
 	public Vector3 GetLevelPosition(int position)
 	{

@@ -141,7 +141,7 @@ public class Pathfinding
         return eDirection.None;
     }
 
-    public static Vector3 DirectorVector(eDirection direction)
+    public static Vector3 DirectionVector(eDirection direction)
     {
         switch (direction)
         {

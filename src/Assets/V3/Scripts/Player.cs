@@ -226,7 +226,7 @@ public class Player : MonoBehaviour, ILevelPosition
                 bool entering_new_tile = vec.sqrMagnitude <= turnTolerance * turnTolerance;
 
                 //Check if heading in correct direction to apply to new path
-                if (Vector3.Dot(vec, Pathfinding.DirectorVector(this.movingDirection)) >= 0
+                if (Vector3.Dot(vec, Pathfinding.DirectionVector(this.movingDirection)) >= 0
                     || entering_new_tile)
                 {
                     this.path = newPath;
@@ -235,7 +235,7 @@ public class Player : MonoBehaviour, ILevelPosition
 
                     //Check if first node should be done
                     vec = level.GetLevelPosition(path[1]) - transform.localPosition;
-                    if (Vector3.Dot(vec, Pathfinding.DirectorVector(movingDirection)) < 0)
+                    if (Vector3.Dot(vec, Pathfinding.DirectionVector(movingDirection)) < 0)
                         this.pathIndex = 1;
 
                     this.movingDirection = this.inputDirection;
