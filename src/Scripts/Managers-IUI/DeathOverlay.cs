@@ -53,40 +53,40 @@ public class DeathOverlay : MonoBehaviour
 		AdvertAvailable = AdsHelper.IsAvailable(AdsHelper.ePlacement.Default);
 
 		EarnCoins.SetActive(true);
-		var tempvec3 = EarnCoins.transform.position;
-		tempvec3.x = -30f;
-		EarnCoins.transform.position = tempvec3;
+		var position = EarnCoins.transform.position;
+		position.x = -30f;
+		EarnCoins.transform.position = position;
 
 		EarnCoinsText.text = string.Format("EARN {0}", UnityEngine.RemoteSettings.GetInt(k_earnCoinsAmountRemoteKey, k_earnCoinsAmountDefault));
 
 		IAPPanel.SetActive(true);
-		tempvec3 = IAPPanel.transform.position;
-		tempvec3.x = -30f;
-		IAPPanel.transform.position = tempvec3;
+		position = IAPPanel.transform.position;
+		position.x = -30f;
+		IAPPanel.transform.position = position;
 
-		tempvec3 = AchievementPanel.transform.position;
-		tempvec3.x = -30f;
-		AchievementPanel.transform.position = tempvec3;
+		position = AchievementPanel.transform.position;
+		position.x = -30f;
+		AchievementPanel.transform.position = position;
 		
 
 		if (UserDetails.ARCADEMODE)
 		{
-			tempvec3 = AchievementPanel.transform.position;
-			tempvec3.x = 0f;
-			Go.to(AchievementPanel.transform, 0.5f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+			position = AchievementPanel.transform.position;
+			position.x = 0f;
+			Go.to(AchievementPanel.transform, 0.5f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		}
 		if (UserDetails.DoubleCoins||UM_InAppPurchaseManager.Client.IsConnected)
 		{
-		tempvec3 = IAPPanel.transform.position;
-		tempvec3.x = 0f;
-		Go.to(IAPPanel.transform, 0.7f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+		position = IAPPanel.transform.position;
+		position.x = 0f;
+		Go.to(IAPPanel.transform, 0.7f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		}
 
 		if (AdvertAvailable)
 		{
-			tempvec3 = EarnCoins.transform.position;
-			tempvec3.x = 0f;
-			Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(tempvec3).setEaseType(GoEaseType.QuadInOut));
+			position = EarnCoins.transform.position;
+			position.x = 0f;
+			Go.to(EarnCoins.transform, 0.6f, new GoTweenConfig().position(position).setEaseType(GoEaseType.QuadInOut));
 		}
 	}
 
