@@ -1,4 +1,4 @@
-// The host's scene: the managers a Unity scene holds at its root at start.
+// The host's scene: the managers a Unity scene holds at its root.
 using System;
 using System.IO;
 using System.Linq;
